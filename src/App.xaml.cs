@@ -6,7 +6,6 @@ using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using OrbiterApp.Backend;
 using OrbiterApp.Helpers;
-using OrbiterApp.Model;
 using OrbiterApp.Pages;
 using Plugin.PushNotification;
 using System;
@@ -24,7 +23,7 @@ using Color = Xamarin.Forms.Color;
 namespace OrbiterApp
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class App : Application
+	public partial class App : Xamarin.Forms.Application
 	{
 		//Just cache the message that is sent, to avoid notification duplications.
 		public int ActiveMessageId;

@@ -9,7 +9,6 @@ using System.Linq;
 
 namespace OrbiterApp.Controls
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Controls/PhotoSliderCell.xaml")]
     public partial class PhotoSliderCell : ViewCell, IDisposable
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(ICollection), typeof(PhotoSliderCell), null);

@@ -7,9 +7,6 @@ using Xamarin.Forms;
 
 using OrbiterApp.Controls;
 using DLToolkit.Forms.Controls;
-using OrbiterApp.CellParts;
-using OrbiterApp.Commands;
-using OrbiterApp.Services;
 using OrbiterApp.Interfaces;
 using OrbiterApp.Helpers;
 

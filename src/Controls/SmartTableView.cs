@@ -1,7 +1,5 @@
 using System;
 using Xamarin.Forms;
-using OrbiterApp.CellParts;
-using OrbiterApp.Controls.CellParts;
 using OrbiterApp.Helpers;
 
 namespace OrbiterApp.Controls

@@ -11,6 +11,7 @@ namespace OrbiterApp.Controls
         public double BorderWidth { get; set; }
         public double BorderRadius { get; set; }
         public bool HideKeyboardAccessoryView { get; set; }
+        public Color BorderColor { get; set; }
 
         public TextEntryEffect() : base("OrbiterApp.TextEntryEffect")
         {

@@ -7,6 +7,8 @@ namespace OrbiterApp.Extensions
     [ContentProperty("Source")]
     public partial class ColorToHexExtension : IMarkupExtension
     {
+        public Color Source { get; set; }
+
         public object ProvideValue(IServiceProvider serviceProvider)
         {
             // Channels are 0..1 doubles scaled to 0..255 and truncated, not rounded, so 0.5 gives

@@ -1,7 +1,5 @@
 using Akavache;
 using Humanizer;
-using OrbiterApp.Broker;
-using OrbiterApp.Common.Models;
 using OrbiterApp.Controls;
 using OrbiterApp.Helpers;
 using System;

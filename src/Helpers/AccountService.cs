@@ -688,7 +688,7 @@ namespace OrbiterApp.Helpers
 				// communities do not collide.
 				var viewedKey = $"{communityCode.Substring(0, Math.Min(4, communityCode.Length)).ToUpper()}{notice.Id}";
 
-				if (appVersion >= SemVersion.Parse(notice.VersionMin) && appVersion <= SemVersion.Parse(notice.VersionMax)
+				if (SemVersion.ComparePrecedence(appVersion, SemVersion.Parse(notice.VersionMin)) >= 0 && SemVersion.ComparePrecedence(appVersion, SemVersion.Parse(notice.VersionMax)) <= 0
 					&& (notice.Downtime || !Configuration.ViewedNotices.Contains(viewedKey)))
 				{
 					if (string.IsNullOrEmpty(notice.Url))
@@ -829,7 +829,20 @@ namespace OrbiterApp.Helpers
 
 		public partial class Theme
 		{
-
+			public Color ColorPrimary { get; set; }
+			public Color ColorOverPrimary { get; set; }
+			public Color ColorAccent { get; set; }
+			public Color ColorBackground { get; set; }
+			public Color ColorButtonLight { get; set; }
+			public Color ColorLargeIcon { get; set; }
+			public Color ColorPostSeparator { get; set; }
+			public Color ColorFineLine { get; set; }
+			public Color ColorEditorBackground { get; set; }
+			public Color ColorText { get; set; }
+			public Color ColorTextGray { get; set; }
+			public Color ColorTextShadow { get; set; }
+			public Color ColorTip { get; set; }
+			public Color ColorBubble { get; set; }
 		}
 
 		public static async Task AppReviewPromptAsync()

@@ -10,5 +10,7 @@ namespace OrbiterApp.Helpers
             if (array == null || array.Length == 0) return null;
             return array;
         }
+
+        public static T As<T>(this object obj) => (T)obj;
     }
 }

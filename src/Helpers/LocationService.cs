@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using OrbiterApp.Backend;
 using OrbiterApp.Models;
-using OrbiterApp.Models.Switcher;
+using static OrbiterApp.Models.Switcher;
 using System;
 using System.Collections.Generic;
 using System.Linq;

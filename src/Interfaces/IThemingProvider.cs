@@ -8,6 +8,7 @@ namespace OrbiterApp.Interfaces
         bool? IsOsDarkModeEnabled();
         void HideStatusBar();
         void ShowStatusBar();
+        void ApplyThemeColors(Xamarin.Forms.Color primary, Xamarin.Forms.Color accent, bool darkMode);
 
     }
 }

@@ -41,8 +41,8 @@ namespace OrbiterApp.Models
 
         [JsonIgnore]
         public Color LastTextColor => IsRead ?
-            Configuration.GetResource(nameof(GlobalSettings.ColorTextGray), Color.Gray) :
-            Configuration.GetResource(nameof(GlobalSettings.ColorText), Color.Black);
+            Configuration.GetResource(nameof(AccountService.Theme.ColorTextGray), Color.Gray) :
+            Configuration.GetResource(nameof(AccountService.Theme.ColorText), Color.Black);
 
         [JsonIgnore]
         public string LastUpdateHumanized => LastUpdate.Simplify();

@@ -91,7 +91,7 @@ namespace OrbiterApp.Models
 				Text = Caption,
 				IsLiked = LikedByViewer,
 				IsAuthor = IsOwner,
-				OverQuota = FullSizeQuotaExceeded ? QuotaTypes.FullSizePhotos : QuotaTypes.None,
+				OverQuota = FullSizeQuotaExceeded ? QuotaTypes.FullSizePhoto : QuotaTypes.None,
 				PhotoRatingText = RatingText
 			};
 		}

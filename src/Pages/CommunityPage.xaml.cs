@@ -7,7 +7,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using OrbiterApp.Models;
-using OrbiterApp.Models.Switcher;
+using static OrbiterApp.Models.Switcher;
 using Color = Xamarin.Forms.Color;
 
 namespace OrbiterApp.Pages
@@ -117,7 +117,7 @@ namespace OrbiterApp.Pages
             try
             {
 
-                var url = Community.IsProduction 
+                var url = Community.HasLaunched 
                           ? $"https://{Community.Domain}" 
                           : $"https://prelaunch.gardarex.com/{Community.Domain}/apply?d={Community.Domain}";
 

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
@@ -268,7 +269,7 @@ namespace OrbiterApp.Pages
         {
             var conversationItem = (sender as BindableObject).BindingContext as ConversationItem;
             var photos = Items.Where(i => i.IsPhoto == true).ToList();
-            var photoBrowserPhotos = new List<Photo>();
+            var photoBrowserPhotos = new List<Stormlion.PhotoBrowser.Photo>();
             photoBrowserPhotos.AddRange(photos.Select(s => new global::Stormlion.PhotoBrowser.Photo
             {
                 URL = s.PhotoFullSizeUrl

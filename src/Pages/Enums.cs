@@ -22,6 +22,7 @@ namespace OrbiterApp.Pages
         FollowedByMember = 111,
         Visitors = 120,
         AuthorizedViewers = 200,
-        BlockedMembers = 300
+        BlockedMembers = 300,
+        Custom1
     }
 }

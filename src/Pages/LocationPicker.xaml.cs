@@ -21,7 +21,8 @@ namespace OrbiterApp.Pages
         public bool IsDetailedLocation;
         private Action<CustomPlacemark> Callback { get; set; }
 
-		public LocationPicker(Action<CustomPlacemark> callback, bool detailedLocation = false, bool showClearButton = false)
+		public LocationPicker(Action<CustomPlacemark> callback, bool detailedLocation = false, bool showClearButton = false,
+			bool showNearbyList = true, bool requestCurrentLocation = true, bool closeOnPick = true, bool showCustom = true)
         {
             // The binding context is set before InitializeComponent so the XAML bindings resolve
             // against this page.

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using OrbiterApp.Controls;
 using OrbiterApp.Helpers;
-using OrbiterApp.Models.Switcher;
+using static OrbiterApp.Models.Switcher;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

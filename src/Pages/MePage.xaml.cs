@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
-using Plugin.Media.Abstractions;
 using Plugin.StoreReview;
 using Xamarin.Essentials;
 using OrbiterApp.Backend;

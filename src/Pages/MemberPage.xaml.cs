@@ -347,7 +347,7 @@ namespace OrbiterApp.Pages
         private async void OnPhotoTapped(object sender, EventArgs e)
         {
             var photo = (sender as BindableObject).BindingContext as Photo;
-            await photo.UINavigateToCommentsAsync(this, iOSPresent: false, PostDisplayModes.WithActionButtons, this.Items.ToList(), enablePlaylist: true);
+            await photo.UINavigateToCommentsAsync(this, postDisplayMode: PostDisplayModes.WithActionButtons, photosContext: this.Items.ToList());
         }
 
         private async void OnPhotoLongPressed(object sender, EventArgs e)
@@ -363,7 +363,7 @@ namespace OrbiterApp.Pages
                 OnPropertyChanged(nameof(IsTipVisible));
             }
             var photo = (sender as BindableObject).BindingContext as Photo;
-            await photo.UIShowInViewer(this, enablePlaylist: true, playlist: this.Items.ToList());
+            await photo.UIShowInViewer(this, photos: this.Items.ToList());
             await Task.Delay(2000);
             _onLongPressedRunning = false;
         }
@@ -431,7 +431,7 @@ namespace OrbiterApp.Pages
             {
                 // Loading always ends, even on failure, so the header spinner does not stay up
                 // forever.
-                await FlowList.ShowErrorPanelAsync(x, safeCache: false);
+                await FlowList.ShowErrorPanelAsync(x);
             }
             this.IsLoadingHeader = false;
         }
@@ -457,7 +457,7 @@ namespace OrbiterApp.Pages
             }
             catch (Exception x)
             {
-                await FlowList.ShowErrorPanelAsync(x, safeCache: false);
+                await FlowList.ShowErrorPanelAsync(x);
                 // When the fetch fails but a cached copy exists, the error panel is still shown,
                 // and the cached photos are used.
                 if (x is CacheFallbackException cf)
@@ -478,7 +478,7 @@ namespace OrbiterApp.Pages
             // When the response has no cursor, the previous one is kept, so the next request asks
             // for the same position.
             lastItemTicks = response.LastItemTicks.HasValue ? response.LastItemTicks.Value : lastItemTicks;
-            await FlowList.ShowHeaderAsync(PanelType.InfoPanel, animate: true); // necessary for dynamic InfoPanel header background-colors
+            await FlowList.ShowHeaderAsync(PanelType.InfoPanel); // necessary for dynamic InfoPanel header background-colors
             return response.Items;
         }
     }

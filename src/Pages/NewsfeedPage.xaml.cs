@@ -7,7 +7,7 @@ using OrbiterApp.Controls;
 using OrbiterApp.Fragments;
 using OrbiterApp.Helpers;
 using OrbiterApp.Models;
-using OrbiterApp.Models.Switcher;
+using static OrbiterApp.Models.Switcher;
 using Plugin.StoreReview;
 using System;
 using System.Collections.Generic;

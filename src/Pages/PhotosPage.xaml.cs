@@ -16,7 +16,6 @@ using static OrbiterApp.Fragments.PostDisplayModes;
 
 namespace OrbiterApp.Pages
 {
-    [XamlFilePath("Pages/PhotosPage.xaml")]
     public partial class PhotosPage : Controls.SmartContentPage
     {
         private const int BATCH_SIZE = 60;

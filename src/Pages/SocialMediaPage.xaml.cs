@@ -2,7 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using OrbiterApp.Helpers;
 using OrbiterApp.Models;
-using OrbiterApp.Models.Switcher;
+using static OrbiterApp.Models.Switcher;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -17,6 +17,7 @@ namespace OrbiterApp.Pages
             public string Title { get; set; }
             public string Icon { get; set; }
             public string Url { get; set; }
+            public Color BackgroundColor { get; set; }
 
             public string IconFullPath => "resource://OrbiterApp.Resources." + this.Icon + ".svg";
         }

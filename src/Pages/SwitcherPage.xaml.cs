@@ -7,7 +7,6 @@ using Humanizer;
 using Refit;
 using OrbiterApp.Controls;
 using OrbiterApp.Models;
-using OrbiterApp.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -21,7 +21,7 @@ namespace Refit.Implementation
     [Preserve]
     [Obfuscation(Exclude = true)]
     [EditorBrowsable(EditorBrowsableState.Never)]
-    static class Generated
+    static class GeneratedOrbiterApp
     {
         /// <summary>
         /// Implements the interface by forwarding every call to the request builder. No method here
@@ -1319,6 +1319,15 @@ namespace Refit.Implementation
                 return ((Task<string>)requestBuilder.BuildRestResultFuncForMethod("ProcessApplePurchase", new Type[] { typeof(global::Plugin.InAppBilling.InAppBillingPurchase) } )(Client, arguments));
             }
         }
+    }
+}
+namespace OrbiterAppRefitInternalGenerated
+{
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Interface | AttributeTargets.Delegate)]
+    sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers;
+        public bool Conditional;
     }
 }
 #pragma warning restore

@@ -1,0 +1,7 @@
+namespace OrbiterApp.Models
+{
+    public class PurchasePayload
+    {
+        public int MemberId { get; set; }
+    }
+}

@@ -1,0 +1,71 @@
+// Stand-in for the phone's main (UI) thread: one thread runs everything posted to it, in order.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Host
+{
+	public class MainThread : SynchronizationContext
+	{
+		readonly BlockingCollection<(SendOrPostCallback Callback, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
+		readonly Thread thread;
+
+		/// <summary>Exceptions nothing caught on the main thread: on a phone each would crash the app.</summary>
+		public readonly List<Exception> Crashes = new List<Exception>();
+
+		/// <summary>Runs after each piece of work, as a platform checks what it shows.</summary>
+		public event Action AfterWork;
+
+		public MainThread()
+		{
+			thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+			thread.Start();
+		}
+
+		public bool IsCurrent => Thread.CurrentThread == thread;
+
+		void Loop()
+		{
+			SetSynchronizationContext(this);
+			foreach (var (callback, state) in queue.GetConsumingEnumerable())
+			{
+				try
+				{
+					callback(state);
+					AfterWork?.Invoke();
+				}
+				catch (Exception e)
+				{
+					lock (Crashes) Crashes.Add(e);
+					Console.Error.WriteLine($"Unhandled on the main thread: {e}");
+				}
+			}
+		}
+
+		public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+
+		public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });
+
+		public void Post(Action action) => Post(_ => action(), null);
+
+		/// <summary>Runs the function on the main thread and waits for its result.</summary>
+		public T Invoke<T>(Func<T> function)
+		{
+			if (IsCurrent)
+				return function();
+			var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+			Post(() =>
+			{
+				try { done.SetResult(function()); }
+				catch (Exception e) { done.SetException(e); }
+			});
+			return done.Task.GetAwaiter().GetResult();
+		}
+
+		public void Invoke(Action action) => Invoke(() => { action(); return 0; });
+
+		public override SynchronizationContext CreateCopy() => this;
+	}
+}

@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Acr.UserDialogs;
+using Host;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace OrbiterApp.Tests
+{
+	/// <summary>
+	/// Starts the app on the stand-in phone with a fresh device folder, and works its pages as a
+	/// user would. Application.Current is process-wide, so tests run one at a time.
+	/// </summary>
+	public abstract class AppTest
+	{
+		protected AppTest()
+		{
+			var device = Path.Combine(Path.GetTempPath(), "orbiter-tests", Guid.NewGuid().ToString("N"));
+			Environment.SetEnvironmentVariable("ORBITER_DEVICE_DIR", device);
+			UserDialogs.Shown.Clear();
+			UserDialogs.Answers.Clear();
+		}
+
+		protected static App StartApp() => Phone.Start();
+
+		protected static Page Shown => Phone.ShownPage;
+
+		protected static T OnMain<T>(Func<T> function) => Phone.MainThread.Invoke(function);
+
+		protected static void OnMain(Action action) => Phone.MainThread.Invoke(action);
+
+		/// <summary>Waits until the condition, read on the main thread, holds.</summary>
+		protected static void WaitFor(Func<bool> condition, string what, int seconds = 15)
+		{
+			var until = DateTime.Now.AddSeconds(seconds);
+			while (!OnMain(condition))
+			{
+				Assert.True(DateTime.Now < until, $"Timed out waiting for {what}");
+				Thread.Sleep(50);
+			}
+		}
+
+		/// <summary>The elements of that type on the shown page that fit.</summary>
+		protected static T[] FindAll<T>(Func<T, bool> fits = null) where T : Element =>
+			OnMain(() => Phone.Descendants(Phone.ShownPage).OfType<T>().Where(e => fits == null || fits(e)).ToArray());
+
+		protected static T Find<T>(Func<T, bool> fits = null) where T : Element
+		{
+			T found = null;
+			WaitFor(() => (found = Phone.Descendants(Phone.ShownPage).OfType<T>().FirstOrDefault(e => fits == null || fits(e))) != null, typeof(T).Name);
+			return found;
+		}
+
+		protected static void Tap(View view) => OnMain(() =>
+			view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+
+		protected static void Click(string text) => OnMain(() =>
+			Phone.Descendants(Phone.ShownPage).OfType<Button>().First(b => b.Text == text && b.IsVisible).SendClicked());
+
+		protected static bool Shows(string text) => Phone.Descendants(Phone.ShownPage).Any(e =>
+			(e is Label label && (label.Text ?? label.FormattedText?.ToString())?.Contains(text) == true) ||
+			(e is Button button && button.Text == text));
+	}
+}
