@@ -91,6 +91,9 @@ namespace Host
 			for (Page page = App.MainPage.Navigation.ModalStack.LastOrDefault() ?? App.MainPage; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
 				chain.Add(page);
 
+			// Each page on screen, or in a navigation stack under it, has a renderer on a phone.
+			foreach (var page in chain.Concat(chain.SelectMany(p => p.Navigation.NavigationStack)))
+				((IVisualElementController)page).IsPlatformEnabled = true;
 			foreach (var gone in shownChain.Except(chain).Reverse().ToList())
 				gone.SendDisappearing();
 			var previous = shownChain;

@@ -23,7 +23,11 @@ namespace OrbiterApp.Tests
 			Environment.SetEnvironmentVariable("ORBITER_DEVICE_DIR", device);
 			UserDialogs.Shown.Clear();
 			UserDialogs.Answers.Clear();
+			Server.CommunityServer.Start();
+			Server.CommunityServer.Reset();
 		}
+
+		protected static Server.Community Stargazers => Server.CommunityServer.State.Communities["Stargazers"];
 
 		protected static App StartApp() => Phone.Start();
 
@@ -39,7 +43,7 @@ namespace OrbiterApp.Tests
 			var until = DateTime.Now.AddSeconds(seconds);
 			while (!OnMain(condition))
 			{
-				Assert.True(DateTime.Now < until, $"Timed out waiting for {what}");
+				Assert.True(DateTime.Now < until, $"Timed out waiting for {what} on {Phone.ShownPage}; dialogs: {string.Join(" / ", UserDialogs.Shown)}; crashes: {string.Join(" / ", Phone.MainThread.Crashes)}");
 				Thread.Sleep(50);
 			}
 		}
@@ -57,6 +61,22 @@ namespace OrbiterApp.Tests
 
 		protected static void Tap(View view) => OnMain(() =>
 			view.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(view));
+
+		protected static void Type(string entryName, string text) => OnMain(() =>
+			Phone.ShownPage.FindByName<InputView>(entryName).Text = text);
+
+		/// <summary>From the start: opens the community and signs in with the name and password.</summary>
+		protected static void SignIn(string community, string userName, string password)
+		{
+			WaitFor(() => Phone.ShownPage is Pages.SwitcherPage, "the community list");
+			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == community));
+			WaitFor(() => Phone.ShownPage is Pages.CommunityPage, "the community page");
+			Click("Sign In");
+			WaitFor(() => Phone.ShownPage is Pages.LoginPage, "the sign-in page");
+			Type("Username", userName);
+			Type("Password", password);
+			Click("Sign In");
+		}
 
 		protected static void Click(string text) => OnMain(() =>
 			Phone.Descendants(Phone.ShownPage).OfType<Button>().First(b => b.Text == text && b.IsVisible).SendClicked());

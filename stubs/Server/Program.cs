@@ -1,0 +1,16 @@
+// Starts the community server stand-in: `dotnet run --project stubs/Server` (after stubs/Server/hosts.sh).
+using System;
+using System.Threading;
+
+namespace Server
+{
+	public static class Program
+	{
+		public static void Main()
+		{
+			CommunityServer.Start();
+			Console.WriteLine("The community server stand-in answers on https://127.0.0.1:443; Ctrl+C stops it.");
+			Thread.Sleep(Timeout.Infinite);
+		}
+	}
+}
