@@ -11,6 +11,7 @@ namespace Host
 	{
 		readonly BlockingCollection<(SendOrPostCallback Callback, object State)> queue = new BlockingCollection<(SendOrPostCallback, object)>();
 		readonly Thread thread;
+		volatile bool stopped;
 
 		/// <summary>Exceptions nothing caught on the main thread: on a phone each would crash the app.</summary>
 		public readonly List<Exception> Crashes = new List<Exception>();
@@ -31,6 +32,8 @@ namespace Host
 			SetSynchronizationContext(this);
 			foreach (var (callback, state) in queue.GetConsumingEnumerable())
 			{
+				if (stopped)
+					return;
 				try
 				{
 					callback(state);
@@ -44,7 +47,18 @@ namespace Host
 			}
 		}
 
-		public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+		public override void Post(SendOrPostCallback d, object state)
+		{
+			if (!stopped)
+				queue.Add((d, state));
+		}
+
+		/// <summary>The app's process ends: nothing more runs on this thread.</summary>
+		public void Stop()
+		{
+			stopped = true;
+			queue.Add((_ => { }, null));
+		}
 
 		public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });
 

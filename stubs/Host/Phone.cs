@@ -33,22 +33,29 @@ namespace Host
 		{
 			if (MainThread == null)
 			{
-				MainThread = new MainThread();
-				MainThread.AfterWork += Refresh;
-				Device.PlatformServices = new PlatformServices(MainThread);
 				Device.Info = new PhoneDeviceInfo();
 				Device.SetIdiom(TargetIdiom.Phone);
 				DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
 				DependencyService.RegisterSingleton<IDeserializer>(new PropertiesDeserializer());
 				DependencyService.RegisterSingleton<OrbiterApp.Interfaces.IThemingProvider>(Theming);
 				DependencyService.RegisterSingleton<OrbiterApp.Interfaces.IKeyboardProvider>(Keyboard);
-				MessagingCenter.Subscribe<Page, AlertArguments>(MainThread, Page.AlertSignalName, OnAlert);
-				MessagingCenter.Subscribe<Page, ActionSheetArguments>(MainThread, Page.ActionSheetSignalName, OnActionSheet);
-				MessagingCenter.Subscribe<Page, PromptArguments>(MainThread, Page.PromptSignalName, OnPrompt);
+				MessagingCenter.Subscribe<Page, AlertArguments>(Theming, Page.AlertSignalName, OnAlert);
+				MessagingCenter.Subscribe<Page, ActionSheetArguments>(Theming, Page.ActionSheetSignalName, OnActionSheet);
+				MessagingCenter.Subscribe<Page, PromptArguments>(Theming, Page.PromptSignalName, OnPrompt);
 			}
+			else
+			{
+				// A running app is ended first, as its process is when the phone starts it anew.
+				MainThread.Invoke(() => App?.SignalrClient?.Abort());
+				MainThread.Stop();
+			}
+			MainThread = new MainThread();
+			MainThread.AfterWork += Refresh;
+			Device.PlatformServices = new PlatformServices(MainThread);
 			return MainThread.Invoke(() =>
 			{
 				shownChain = new List<Page>();
+				ShownPage = null;
 				lists.Clear();
 				App = new OrbiterApp.App();
 				App.SendStart();
@@ -76,9 +83,13 @@ namespace Host
 			var children = ((IElementController)element).LogicalChildren.AsEnumerable();
 			if (element is ListView list && lists.TryGetValue(list, out var state))
 				children = children.Concat(state.Appeared);
+			if (element is ListView headed)
+				children = children.Concat(new[] { headed.Header, headed.Footer }.OfType<Element>());
+			if (element is Page page && NavigationPage.GetTitleView(page) is View titleView)
+				children = children.Append(titleView);
 			if (element is TableView table)
 				children = children.Concat(table.Root.SelectMany(section => section));
-			foreach (var child in children.ToList())
+			foreach (var child in children.Distinct().ToList())
 				foreach (var descendant in Descendants(child))
 					yield return descendant;
 		}

@@ -78,6 +78,28 @@ namespace OrbiterApp.Tests
 			Click("Sign In");
 		}
 
+		/// <summary>Taps the settings row with that text, as a table renderer reports a row tap.</summary>
+		protected static void TapCell(string text) => OnMain(() =>
+		{
+			var table = Phone.Descendants(Phone.ShownPage).OfType<TableView>().First(t => t.Root.SelectMany(s => s).OfType<TextCell>().Any(c => c.Text == text));
+			((ITableViewController)table).Model.RowSelected(table.Root.SelectMany(s => s).OfType<TextCell>().First(c => c.Text == text));
+		});
+
+		/// <summary>Taps the tab with that title.</summary>
+		protected static void SelectTab(string title) => OnMain(() =>
+		{
+			var tabs = (TabbedPage)Phone.App.MainPage;
+			tabs.CurrentPage = tabs.Children.First(c => c.Title == title);
+		});
+
+		/// <summary>The first sign-in on a device shows what's new; the user closes it.</summary>
+		protected static void CloseWhatsNew()
+		{
+			WaitFor(() => Phone.ShownPage is Pages.WhatsNewPage, "what's new");
+			Tap(Find<View>(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+			WaitFor(() => !(Phone.ShownPage is Pages.WhatsNewPage), "what's new closed");
+		}
+
 		protected static void Click(string text) => OnMain(() =>
 			Phone.Descendants(Phone.ShownPage).OfType<Button>().First(b => b.Text == text && b.IsVisible).SendClicked());
 

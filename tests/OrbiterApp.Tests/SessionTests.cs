@@ -1,20 +1,55 @@
 using System.Linq;
 using Acr.UserDialogs;
 using Host;
+using OrbiterApp.Controls;
 using OrbiterApp.Pages;
+using Xamarin.Essentials;
+using Xamarin.Forms;
 using Xunit;
 
 namespace OrbiterApp.Tests
 {
 	public class SessionTests : AppTest
 	{
+		static void SignInAsVega(App app)
+		{
+			SignIn("Stargazers", "vega", "Lyra#2026");
+			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
+			CloseWhatsNew();
+		}
+
+		/// <summary>The "My Communities" icon of a saved community, with its gestures.</summary>
+		static (View Icon, GesturesEffect Gestures) Favorite(string community)
+		{
+			var icon = Find<View>(v => v.Effects.OfType<GesturesEffect>().Any() && (v.BindingContext as SwitcherPage.CredentialsUI)?.CommunityName == community);
+			return (icon, icon.Effects.OfType<GesturesEffect>().First());
+		}
+
+		[Fact]
+		public void ACommunityPageShowsItsCountsLinksAndContact()
+		{
+			StartApp();
+			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
+			WaitFor(() => Shown is CommunityPage page && page.CommunityInfo?.MembersTotal == 5 && page.CommunityInfo.MembersOnline == 2, "the members and online counts");
+
+			TapCell("Find Us on Social Media & More");
+			WaitFor(() => Shown is SocialMediaPage, "the social media page");
+			Tap(Find<StackLayout>(s => (s.BindingContext as SocialMediaPage.Tile)?.Url == "https://instagram.example/stargazers" && s.GestureRecognizers.Any()));
+			Assert.Contains("https://instagram.example/stargazers", Browser.Opened);
+			Assert.Equal(3, FindAll<StackLayout>(s => s.BindingContext is SocialMediaPage.Tile && s.GestureRecognizers.Any()).Length);
+
+			OnMain(() => Shown.Navigation.PopAsync());
+			WaitFor(() => Shown is CommunityPage, "the community page");
+			TapCell("Contact Us");
+			WaitFor(() => Email.Outbox.Any(m => m.Subject == "Request for information" && m.Body.Contains("Community: Stargazers")), "the email");
+		}
+
 		[Fact]
 		public void SignsInToTheTabbedPageWithTheLiveConnection()
 		{
 			var app = StartApp();
-			SignIn("Stargazers", "vega", "Lyra#2026");
+			SignInAsVega(app);
 
-			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
 			Assert.Equal(new[] { "Feeds", "People", "Messages", "Alerts", "Me" }, OnMain(() => ((Pages.TabbedPage)app.MainPage).Children.Select(c => c.Title).ToArray()));
 			WaitFor(() => app.SignalrClient.IsVisible == false, "the live connection");
 			Assert.True(Stargazers.Member(1).IsOnline);
@@ -22,13 +57,123 @@ namespace OrbiterApp.Tests
 		}
 
 		[Fact]
-		public void AWrongPasswordShowsTheServersMessageAndStaysOnTheLoginPage()
+		public void AWrongOrEmptyPasswordShowsTheServersMessageAndStaysOnTheLoginPage()
 		{
 			StartApp();
 			SignIn("Stargazers", "vega", "wrong");
-
 			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The user name or password is incorrect."), "the alert");
 			Assert.IsType<LoginPage>(Shown);
+
+			UserDialogs.Shown.Clear();
+			Type("Password", "");
+			Click("Sign In");
+			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The user name or password is incorrect."), "the alert for the empty password");
+			Assert.IsType<LoginPage>(Shown);
+		}
+
+		[Fact]
+		public void StartsAgainSignedInWithoutASignInCall()
+		{
+			var app = StartApp();
+			SignInAsVega(app);
+			OnMain(() => Stargazers.Member(1).IsOnline = false);
+
+			app = StartApp();
+			Assert.IsType<Pages.TabbedPage>(OnMain(() => app.MainPage));
+			WaitFor(() => app.SignalrClient.IsVisible == false, "the live connection");
+			Assert.False(Stargazers.Member(1).IsOnline);
+		}
+
+		[Fact]
+		public void SignsOutFromTheMePageAndBackInFromMyCommunities()
+		{
+			var app = StartApp();
+			SignInAsVega(app);
+			SelectTab("Me");
+			WaitFor(() => Shown is MePage, "the Me page");
+			UserDialogs.Answers.Enqueue("Sign Out");
+			TapCell("Sign Out...");
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			Assert.False(Stargazers.Member(1).IsOnline);
+
+			var favorite = Favorite("Stargazers");
+			OnMain(() => favorite.Gestures.InvokeTapped(favorite.Icon));
+			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page again");
+			Assert.True(Stargazers.Member(1).IsOnline);
+		}
+
+		[Fact]
+		public void SwitchingFromTheFeedLogoKeepsTheMemberOnlineAndTheFavorite()
+		{
+			var app = StartApp();
+			SignInAsVega(app);
+			var logo = Find<Image>(i => i.Effects.OfType<GesturesEffect>().Any());
+			OnMain(() => logo.Effects.OfType<GesturesEffect>().First().InvokeTapped(logo));
+
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			Assert.True(Stargazers.Member(1).IsOnline);
+			Assert.False(app.AccountService.IsSignedIn);
+			Favorite("Stargazers");
+		}
+
+		[Fact]
+		public void AFavoriteWhosePasswordChangedOpensTheLoginPageAndALongPressRemovesIt()
+		{
+			var app = StartApp();
+			SignInAsVega(app);
+			app = StartApp();
+			OnMain(() => app.AccountService.SignOutAsync(false));
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			OnMain(() => Stargazers.Member(1).Password = "changed elsewhere");
+
+			var favorite = Favorite("Stargazers");
+			OnMain(() => favorite.Gestures.InvokeTapped(favorite.Icon));
+			WaitFor(() => Shown is LoginPage && UserDialogs.Shown.Contains("Oops...: The user name or password is incorrect."), "the login page");
+
+			OnMain(() => Shown.Navigation.PopAsync());
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			UserDialogs.Answers.Enqueue("Remove");
+			favorite = Favorite("Stargazers");
+			OnMain(() => favorite.Gestures.InvokeLongPressed(favorite.Icon));
+			WaitFor(() => !FindAll<View>(v => (v.BindingContext as SwitcherPage.CredentialsUI)?.CommunityName == "Stargazers").Any(), "the favorite removed");
+			Assert.Empty(app.AccountService.Favorites);
+		}
+
+		[Fact]
+		public void CreateAccountAndLostPasswordPagesLeadBackToSignIn()
+		{
+			StartApp();
+			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
+			WaitFor(() => Shown is CommunityPage, "the community page");
+			Click("Create Account");
+			var register = Find<WebView>();
+			Assert.Equal("https://www.stargazers.example/Account/Register?inApp=true", OnMain(() => ((UrlWebViewSource)register.Source).Url));
+			OnMain(() => register.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.stargazers.example/account/logon")));
+			WaitFor(() => Shown is LoginPage, "the sign-in page");
+
+			Tap(Find<Label>(l => l.GestureRecognizers.Any()));
+			var lost = Find<WebView>();
+			Assert.Equal("https://www.stargazers.example/Account/LostPassword?inApp=true", OnMain(() => ((UrlWebViewSource)lost.Source).Url));
+			OnMain(() => lost.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.stargazers.example/Account/LogOn")));
+			WaitFor(() => Shown is LoginPage && UserDialogs.Shown.Any(s => s.StartsWith("Password Reset Completed")), "the reset alert");
+		}
+
+		[Fact]
+		public void NoticesShowOnceForTheAppAndEachTimeForDowntime()
+		{
+			var app = StartApp();
+			WaitFor(() => UserDialogs.Shown.Contains("Announcement: Welcome to the new Gardarex Communities app!"), "the app's notice");
+			SignInAsVega(app);
+			WaitFor(() => UserDialogs.Shown.Contains("Announcement: Meteor shower this weekend: share your shots!"), "the community's notice");
+			Assert.Equal(2, UserDialogs.Shown.Count(s => s == "Important Announcement: Maintenance tonight from 02:00 to 03:00 UTC."));
+			Assert.DoesNotContain(UserDialogs.Shown, s => s.Contains("iPhone") || s.Contains("version 9"));
+
+			UserDialogs.Shown.Clear();
+			app = StartApp();
+			OnMain(() => app.AccountService.SignOutAsync(false));
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			System.Threading.Thread.Sleep(500);
+			Assert.DoesNotContain(UserDialogs.Shown, s => s.Contains("Welcome to the new"));
 		}
 	}
 }
