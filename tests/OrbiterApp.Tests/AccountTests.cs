@@ -1,0 +1,72 @@
+using System.Linq;
+using Acr.UserDialogs;
+using OrbiterApp.Pages;
+using Xamarin.Forms;
+using Xunit;
+
+namespace OrbiterApp.Tests
+{
+	public class AccountTests : AppTest
+	{
+		static App SignInAsVegaOnTheMePage()
+		{
+			var app = StartApp();
+			SignIn("Stargazers", "vega", "Lyra#2026");
+			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
+			CloseWhatsNew();
+			SelectTab("Me");
+			WaitFor(() => Shown is MePage, "the Me page");
+			return app;
+		}
+
+		static void Save() => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == "Save")).Activate());
+
+		[Fact]
+		public void ChangesThePasswordAfterTheServerChecksIt()
+		{
+			var app = SignInAsVegaOnTheMePage();
+			TapCell("Change Password");
+			WaitFor(() => Shown is ChangePasswordPage, "the change password page");
+
+			Type("OldPassword", "not it");
+			Type("NewPassword1", "Deneb#1");
+			Type("NewPassword2", "Deneb#1");
+			Save();
+			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The current password is incorrect."), "the wrong password refused");
+
+			Type("OldPassword", "Lyra#2026");
+			Type("NewPassword2", "Deneb#2");
+			Save();
+			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The new passwords don't match."), "the mismatch refused");
+
+			Type("NewPassword2", "Deneb#1");
+			Save();
+			WaitFor(() => Shown is MePage, "back on the Me page");
+			Assert.Contains("Password Changed: Your password has been changed.", UserDialogs.Shown);
+			Assert.Equal("Deneb#1", Stargazers.Member(1).Password);
+			Assert.Equal("Deneb#1", app.AccountService.Favorites.Single().Password);
+			Assert.Equal(1, OnMain(() => Backend.Data.Retrieve(api => api.AccountSignIn("3.2.0"))).Result);
+		}
+
+		[Fact]
+		public void DeletesTheAccountOnlyWithTheRightPassword()
+		{
+			var app = SignInAsVegaOnTheMePage();
+			TapCell("Settings");
+			WaitFor(() => Shown is SettingsPage, "the settings page");
+
+			UserDialogs.Answers.Enqueue("Lyra");
+			TapCell("Delete My Account");
+			WaitFor(() => UserDialogs.Shown.Contains("Operation cancelled: You entered an invalid password."), "the wrong password cancelled");
+			Assert.False(Stargazers.Member(1).Deleted);
+
+			UserDialogs.Answers.Enqueue("Lyra#2026");
+			TapCell("Delete My Account");
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			Assert.True(Stargazers.Members.Single(m => m.Id == 1).Deleted);
+
+			SignIn("Stargazers", "vega", "Lyra#2026");
+			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The user name or password is incorrect."), "the sign-in refused");
+		}
+	}
+}
