@@ -1,6 +1,6 @@
 // Starts the community server stand-in: `dotnet run --project stubs/Server` (after stubs/Server/hosts.sh).
 using System;
-using System.Threading;
+using Microsoft.AspNetCore.Hosting;
 
 namespace Server
 {
@@ -8,9 +8,9 @@ namespace Server
 	{
 		public static void Main()
 		{
-			CommunityServer.Start();
+			var app = CommunityServer.Start();
 			Console.WriteLine("The community server stand-in answers on https://127.0.0.1:443; Ctrl+C stops it.");
-			Thread.Sleep(Timeout.Infinite);
+			app.WaitForShutdown();
 		}
 	}
 }
