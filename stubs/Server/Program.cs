@@ -1,6 +1,6 @@
 // Starts the community server stand-in: `dotnet run --project stubs/Server` (after stubs/Server/hosts.sh).
 using System;
-using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 
 namespace Server
 {
