@@ -98,11 +98,10 @@ namespace DLToolkit.Forms.Controls
 
 		void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
 		{
-			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing)
+			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing || FlowLoadingCommand?.CanExecute(null) != true)
 				return;
 			FlowIsLoadingInfinite = true;
-			if (FlowLoadingCommand?.CanExecute(null) == true)
-				FlowLoadingCommand.Execute(null);
+			FlowLoadingCommand.Execute(null);
 		}
 
 		DataTemplate ColumnTemplate(object item)

@@ -13,6 +13,7 @@ namespace Server
 		{
 			var http = Context.GetHttpContext();
 			await Groups.AddToGroupAsync(Context.ConnectionId, Group(CommunityServer.CommunityOf(http), CommunityServer.Me(http).Id));
+			await Clients.Caller.SendAsync("UpdateMessagesBadge", CommunityServer.UnreadMessages(CommunityServer.CommunityOf(http), CommunityServer.Me(http)));
 			await base.OnConnectedAsync();
 		}
 

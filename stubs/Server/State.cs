@@ -167,6 +167,8 @@ namespace Server
 		public string RatingText { get; set; }
 		public HashSet<int> Likes { get; set; } = new();
 		public byte[] Image { get; set; }
+		/// <summary>The conversation a photo was sent in; such a photo is in no gallery.</summary>
+		public int? MessageId { get; set; }
 	}
 
 	public class Message
