@@ -60,15 +60,10 @@ namespace OrbiterApp.Tests
 		});
 
 		/// <summary>Whether the list's header shows that panel title (an empty state or an error).</summary>
-		static bool ShowsPanel(string title) => OnMain(() =>
-			Phone.Descendants(Shown).OfType<SmartFlowListView>().First().Header is View header && Phone.Descendants(header).OfType<Label>().Any(l => l.Text == title));
-
-		static string[] RowNames() => OnMain(() => Rows().Select(m => m.Member.UserName).ToArray());
+		static bool ShowsPanel(string title) => OnScreen().OfType<Label>().Any(l => l.Text == title && l.IsVisible);
 
 		static void WaitForRows(params string[] names) =>
 			WaitFor(() => Rows().Select(m => m.Member.UserName).SequenceEqual(names), "rows " + string.Join(", ", names));
-
-		static Label RowName(string user) => Find<Label>(l => l.Text == user && l.BindingContext is Message);
 
 		/// <summary>Swipes the row and taps its delete (0) or more (1) item.</summary>
 		static void Swipe(string user, int item) => OnMain(() =>
@@ -161,8 +156,8 @@ namespace OrbiterApp.Tests
 			OpenInbox();
 
 			WaitForRows("cassie", "orion");
-			Assert.Equal(FontAttributes.Bold, OnMain(() => RowName("cassie").FontAttributes));
-			Assert.Equal(FontAttributes.None, OnMain(() => RowName("orion").FontAttributes));
+			Assert.Equal(FontAttributes.Bold, Weight("cassie"));
+			Assert.Equal(FontAttributes.None, Weight("orion"));
 			Assert.True(OnMain(() => Shows("Hi Vera, are you going to the meetup?") && Shows("With a laser collimator, takes five minutes.")));
 			WaitFor(() => TabBadge.GetBadgeText(MessagesTab) == "1", "the badge");
 
@@ -192,6 +187,8 @@ namespace OrbiterApp.Tests
 			Environment.SetEnvironmentVariable("ORBITER_DEVICE_DIR", Path.Combine(Path.GetTempPath(), "orbiter-tests", Guid.NewGuid().ToString("N")));
 			OpenInbox("nova", "Bright#burst");
 			WaitFor(() => ShowsPanel("Your mailbox is empty"), "the empty inbox");
+			SendAs("rigel", "Blue#giant", "Message/NewWithMember/5/v2", "Welcome, nova!");
+			WaitForRows("rigel");
 		}
 
 		[Fact]
@@ -362,6 +359,8 @@ namespace OrbiterApp.Tests
 			OnMain(() => toast.Action.Action());
 			WaitForBubbles("Hi Vera, are you going to the meetup?");
 			Assert.Same(MessagesTab, OnMain(() => Tabs.CurrentPage));
+			OnMain(() => Plugin.PushNotification.CrossPushNotification.Current.RaiseNotificationReceived(data));
+			Assert.Single(UserDialogs.Toasts);
 
 			Back();
 			OnMain(() => Tabs.CurrentPage = Tabs.Children[0]);
