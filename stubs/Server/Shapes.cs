@@ -84,7 +84,7 @@ namespace Server
 			Member = MemberShape(c, c.Member(p.MemberId), viewer),
 			IsOwner = p.MemberId == viewer.Id,
 			IsPublic = !p.IsPrivate,
-			FullSizeQuotaExceeded = false,
+			FullSizeQuotaExceeded = p.MemberId != viewer.Id && FullSizeQuotaReached(viewer),
 			p.Guid,
 			p.EligibleForReview,
 			p.RatingText,
