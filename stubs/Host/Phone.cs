@@ -76,6 +76,8 @@ namespace Host
 			var children = ((IElementController)element).LogicalChildren.AsEnumerable();
 			if (element is ListView list && lists.TryGetValue(list, out var state))
 				children = children.Concat(state.Appeared);
+			if (element is ListView { Header: Element header })
+				children = new[] { header }.Concat(children);
 			if (element is TableView table)
 				children = children.Concat(table.Root.SelectMany(section => section));
 			foreach (var child in children.ToList())
