@@ -74,8 +74,11 @@ namespace Server
 				PhotoPage(context, p => p.IsPrivate && p.MemberId != Me(context).Id, skip, take));
 			api.MapGet("/List/LikedPhotos", (HttpContext context, long skip, int take) => PhotoPage(context, p => p.Likes.Contains(Me(context).Id), skip, take));
 			api.MapGet("/Member/{memberId:int}/Photos/v2", (HttpContext context, int memberId, long skip, int take, bool isPrivate) =>
-				CommunityOf(context).Member(memberId) == null ? Refused("This member is no longer available.", 404)
-					: PhotoPage(context, p => p.MemberId == memberId && p.IsPrivate == isPrivate, skip, take, latest: false));
+			{
+				lock (CommunityOf(context))
+					return CommunityOf(context).Member(memberId) == null ? Refused("This member is no longer available.", 404)
+						: PhotoPage(context, p => p.MemberId == memberId && p.IsPrivate == isPrivate, skip, take, latest: false);
+			});
 
 			api.MapGet("/Photo/{id:int}/Details", (HttpContext context, int id) =>
 			{
