@@ -130,6 +130,7 @@ namespace OrbiterApp.Tests
 			lock (Stargazers) Stargazers.Member(2).Unlocked.Add(1);
 			SignedInAsVega();
 			OpenLatestPhotos();
+			WaitFor(() => GridIds().Length == 60, "the first page of the global photos");
 			Section("Private");
 			WaitFor(() => GridIds().SequenceEqual(new[] { orions.Id, 203 }), "orion's private photos, unlocked to vega, and not cassie's");
 
