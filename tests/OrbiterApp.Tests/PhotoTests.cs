@@ -138,7 +138,7 @@ namespace OrbiterApp.Tests
 			TapSliderButton(me, "PublicPhotosSlider", "MorePhotosBtn");
 			WaitFor(() => Shown is PhotosPage { Title: "My Photos" } && GridIds().Length > 0, "vega's public photos");
 			WaitFor(() => GridIds().Length == 60, "the first page of 60");
-			for (var i = 0; i < 3; i++)
+			for (var i = 0; i < 2; i++)
 				Phone.ScrollDown(Find<DLToolkit.Forms.Controls.FlowListView>());
 			WaitFor(() => GridIds().Length == 65 && GridIds().Last() == 201, "the second page");
 			Assert.Equal(65, GridIds().Distinct().Count());
