@@ -44,7 +44,7 @@ namespace Server
 				{
 					PhotosItems = items.Select(p => latest && !me.IsPremium && p.MemberId != me.Id && p.DatePosted < freeSince
 						? new { Id = -p.Id, DatePosted = When(p.DatePosted), IconUrl = PhotoUrl(c, p, "icon"), Member = MemberShape(c, c.Member(p.MemberId), me), IsPublic = !p.IsPrivate }
-						: PhotoShape(c, p, me)),
+						: PhotoShape(c, p, me)).ToList(),
 					ItemCount = photos.Count,
 					LastItemTicks = last,
 				});
