@@ -84,7 +84,7 @@ namespace Host
 			if (element is ListView list && lists.TryGetValue(list, out var state))
 				children = children.Concat(state.Appeared);
 			if (element is ListView headed)
-				children = children.Concat(new[] { headed.Header, headed.Footer }.OfType<Element>());
+				children = new[] { headed.Header, headed.Footer }.OfType<Element>().Concat(children);
 			if (element is Page page && NavigationPage.GetTitleView(page) is View titleView)
 				children = children.Append(titleView);
 			if (element is TableView table)

@@ -46,6 +46,7 @@ namespace Server
 			var api = app.MapGroup("/api");
 			MapAccount(api);
 			MapMessages(api);
+			MapPhotos(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;
 		}
