@@ -21,6 +21,45 @@ namespace OrbiterApp.Tests
 
 		static void Save() => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == "Save")).Activate());
 
+		static string Detail(string cell) => OnMain(() => FindAll<TextCell>(c => c.Text == cell).Single().Detail);
+
+		static void Done() => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First()).Activate());
+
+		[Fact]
+		public void TheMePageShowsTheAccount()
+		{
+			SignInAsVegaOnTheMePage();
+			WaitFor(() => FindAll<TextCell>(c => c.Text == "Username" && c.Detail == "vega").Any(), "the user name");
+			Assert.Equal("Toronto, ON", Detail("Location"));
+			Assert.Equal("3.2.0 (build 0)", Detail("Version"));
+			Assert.Equal("0", Detail("Blocked Users"));
+			Assert.Contains("Public Photos (1)", OnMain(() => Find<TableView>().Root.Select(section => section.Title).ToList()));
+		}
+
+		[Fact]
+		public void ChangesTheUserNameWithinTheServersRules()
+		{
+			var app = SignInAsVegaOnTheMePage();
+			WaitFor(() => FindAll<TextCell>(c => c.Text == "Username" && c.Detail == "vega").Any(), "the user name");
+			TapCell("Username");
+			WaitFor(() => Shown is Controls.EditorPage, "the editor");
+			System.Threading.Thread.Sleep(500); // the editor takes the keyboard's focus after 300 ms on Android
+
+			Type("Editor1", "orion");
+			Done();
+			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The user name orion is taken."), "the taken name refused");
+			Type("Editor1", "vera lyra");
+			Done();
+			WaitFor(() => UserDialogs.Shown.Any(d => d.StartsWith("Oops...: A user name starts with a letter")), "the space refused");
+
+			Type("Editor1", "veralyra");
+			Done();
+			WaitFor(() => Shown is MePage && Detail("Username") == "veralyra", "the new name on the Me page");
+			Assert.Equal("veralyra", Stargazers.Member(1).UserName);
+			Assert.Equal("veralyra", app.AccountService.Favorites.Single().UserName);
+			Assert.Equal(1, OnMain(() => Backend.Data.Retrieve(api => api.AccountSignIn("3.2.0"))).Result);
+		}
+
 		[Fact]
 		public void ChangesThePasswordAfterTheServerChecksIt()
 		{
