@@ -69,13 +69,13 @@ namespace Host
 			Refresh();
 		});
 
-		/// <summary>The element and everything on screen inside it, the rows of its lists included.</summary>
+		/// <summary>The element and everything on screen inside it, the headers, footers and rows of its lists included.</summary>
 		public static IEnumerable<Element> Descendants(Element element)
 		{
 			yield return element;
 			var children = ((IElementController)element).LogicalChildren.AsEnumerable();
 			if (element is ListView list && lists.TryGetValue(list, out var state))
-				children = children.Concat(state.Appeared);
+				children = children.Concat(new[] { list.HeaderElement, list.FooterElement }.OfType<Element>().Except(children)).Concat(state.Appeared);
 			if (element is TableView table)
 				children = children.Concat(table.Root.SelectMany(section => section));
 			foreach (var child in children.ToList())
