@@ -58,13 +58,13 @@ namespace Server
 				return value == null ? range[0] <= min && range[1] >= max : value >= range[0] && value <= range[1];
 			}
 
-			// The members a viewer may see in a list: not themselves, not deleted, no block either way.
-			static IEnumerable<Member> Visible(Community c, Member me, IEnumerable<Member> members) =>
-				members.Where(m => m != null && !m.Deleted && m.Id != me.Id && !Blocked(c, me, m.Id));
+			// The members a viewer may see in a list: not deleted, no block either way, and not themselves but in another's follow lists.
+			static IEnumerable<Member> Visible(Community c, Member me, IEnumerable<Member> members, bool withSelf) =>
+				members.Where(m => m != null && !m.Deleted && (withSelf || m.Id != me.Id) && !Blocked(c, me, m.Id));
 			// A page of members by offset (no LastItemTicks: the app then pages by offset).
-			static IResult Page(Community c, Member me, IEnumerable<Member> members, long skip, int take, bool? filtered = null)
+			static IResult Page(Community c, Member me, IEnumerable<Member> members, long skip, int take, bool? filtered = null, bool withSelf = false)
 			{
-				var list = Visible(c, me, members).ToList();
+				var list = Visible(c, me, members, withSelf).ToList();
 				return Json(new { MembersBasic = list.Skip((int)skip).Take(take).Select(m => MemberShape(c, m, me)), ItemCount = list.Count, IsMyTypeFiltered = filtered });
 			}
 			IEnumerable<Member> ByDistance(Member me, IEnumerable<Member> members, double? lat = null, double? lng = null) =>
@@ -189,7 +189,7 @@ namespace Server
 				lock (c)
 				{
 					var of = c.Members.FirstOrDefault(m => !m.Deleted && m.UserName.Equals(username, StringComparison.OrdinalIgnoreCase));
-					return of == null ? Refused("This member is not available.", 404) : Page(c, me, c.Members.Where(m => of.Following.Contains(m.Id)), skip, take);
+					return of == null ? Refused("This member is not available.", 404) : Page(c, me, c.Members.Where(m => of.Following.Contains(m.Id)), skip, take, withSelf: true);
 				}
 			});
 
@@ -199,7 +199,7 @@ namespace Server
 				lock (c)
 				{
 					var of = c.Members.FirstOrDefault(m => !m.Deleted && m.UserName.Equals(username, StringComparison.OrdinalIgnoreCase));
-					return of == null ? Refused("This member is not available.", 404) : Page(c, me, c.Members.Where(m => m.Following.Contains(of.Id)), skip, take);
+					return of == null ? Refused("This member is not available.", 404) : Page(c, me, c.Members.Where(m => m.Following.Contains(of.Id)), skip, take, withSelf: true);
 				}
 			});
 
