@@ -76,7 +76,7 @@ namespace Host
 			Refresh();
 		});
 
-		/// <summary>The element and everything on screen inside it, the rows of its lists included.</summary>
+		/// <summary>The element and everything on screen inside it, the headers, footers and rows of its lists included.</summary>
 		public static IEnumerable<Element> Descendants(Element element)
 		{
 			yield return element;
@@ -84,7 +84,7 @@ namespace Host
 			if (element is ListView list && lists.TryGetValue(list, out var state))
 				children = children.Concat(state.Appeared);
 			if (element is ListView headed)
-				children = new[] { headed.Header, headed.Footer }.OfType<Element>().Concat(children);
+				children = new[] { headed.HeaderElement, headed.FooterElement }.OfType<Element>().Concat(children);
 			if (element is Page page && NavigationPage.GetTitleView(page) is View titleView)
 				children = children.Append(titleView);
 			if (element is TableView table)

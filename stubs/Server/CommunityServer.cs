@@ -47,6 +47,7 @@ namespace Server
 			MapAccount(api);
 			MapMessages(api);
 			MapPhotos(api);
+			MapMember(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;
 		}

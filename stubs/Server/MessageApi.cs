@@ -253,37 +253,6 @@ namespace Server
 						return Done();
 					}
 				});
-
-			// The least of a profile and of blocking that the inbox's "View Profile", "Block" and a
-			// profile's chat button reach (the people area serves them in full).
-			api.MapGet("/Member/{id:int}/Details", (HttpContext context, int id) =>
-			{
-				var c = CommunityOf(context);
-				var me = Me(context);
-				lock (c)
-				{
-					var m = c.Member(id);
-					return m == null ? Refused("This member doesn't exist.", 404) : Json(new
-					{
-						m.Id, m.UserName, m.FirstName, m.IsOnline, m.PlaceName, m.City, m.StateAndCountry, m.Description, m.IsAdmin,
-						JoinDate = When(m.JoinDate), IsBlocked = me.Blocked.ContainsKey(id), IsFollowing = me.Following.Contains(id),
-					});
-				}
-			});
-
-			api.MapPost("/Member/Block/add/{id:int}", (HttpContext context, int id) =>
-			{
-				var c = CommunityOf(context);
-				var me = Me(context);
-				lock (c)
-				{
-					if (c.Member(id) == null || id == me.Id)
-						return Refused("This member can't be blocked.", 404);
-					me.Blocked[id] = DateTime.UtcNow;
-				}
-				Notify(c, me.Id, "UpdateMessagesBadge");
-				return Done();
-			});
 		}
 	}
 }
