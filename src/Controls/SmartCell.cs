@@ -13,10 +13,10 @@ namespace OrbiterApp.Controls
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(SmartCell), true);
         public static readonly BindableProperty AccessoryProperty = BindableProperty.Create(nameof(Accessory), typeof(AccessoryStyle), typeof(SmartCell), AccessoryStyle.None);
         /// <summary>
-        /// OneWayToSource pushes the toggle state out to the binding; OnChanged fires on every
-        /// value change, including those set in code.
+        /// TwoWay shows the bound value and pushes the toggle state out to the binding; OnChanged
+        /// fires on every value change, including those set in code.
         /// </summary>
-        public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SmartCell), false, BindingMode.OneWayToSource, propertyChanged: (obj, oldValue, newValue) => ((SmartCell)obj).OnChanged?.Invoke(obj, new ToggledEventArgs((bool)newValue)));
+        public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SmartCell), false, BindingMode.TwoWay, propertyChanged: (obj, oldValue, newValue) => ((SmartCell)obj).OnChanged?.Invoke(obj, new ToggledEventArgs((bool)newValue)));
         public static readonly BindableProperty IosCellStyleProperty = BindableProperty.Create(nameof(IosCellStyle), typeof(IosCellStyle), typeof(SmartCell), IosCellStyle.Value1);
 
         public event System.EventHandler<ToggledEventArgs> OnChanged;

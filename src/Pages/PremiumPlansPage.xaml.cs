@@ -377,7 +377,7 @@ namespace OrbiterApp.Pages {
 			await this.AccountService.UpdateCurrentPremiumStatus(true);
 			await this.DisplayAlert("Success", isRestorePurchases ? "Your purchases, if any, have been restored." : $"Your {this.PlanName} plan has been activated. Thank you for your support!", "Dismiss");
 			// Pages subscribed to "MePageUpdated" refresh this member after the plan changes.
-			MessagingCenter.Send(new Member { Id = this.Member.Id }, "MePageUpdated");
+			MessagingCenter.Send(new Member { Id = this.AccountService.GetMemberId() }, "MePageUpdated");
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Plugin.InAppBilling package: the store. Products come from the catalogue below; a purchase answers unpaid;
-// paid purchases are kept in a file in the device folder and only RecordPaidPurchase, a test's own call, adds one.
+// purchases are kept in a file in the device folder and only a test's own calls add one: RecordPaidPurchase a paid one (or the
+// payment of a pending one clears), RecordPendingPurchase one whose payment is pending.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,18 +33,30 @@ namespace Plugin.InAppBilling
 			? JsonSerializer.Deserialize<List<InAppBillingPurchase>>(File.ReadAllText(PurchasesFile))
 			: new List<InAppBillingPurchase>();
 
-		// Driver: the store records a paid purchase of productId, as when its payment clears.
-		public static InAppBillingPurchase RecordPaidPurchase(string productId)
+		// Driver: the store records a paid purchase of productId, as when its payment clears; a pending one of it becomes paid.
+		public static InAppBillingPurchase RecordPaidPurchase(string productId) => Record(productId, PurchaseState.Purchased);
+
+		// Driver: the store records a purchase of productId whose payment is pending.
+		public static InAppBillingPurchase RecordPendingPurchase(string productId) => Record(productId, PurchaseState.PaymentPending);
+
+		static InAppBillingPurchase Record(string productId, PurchaseState state)
 		{
+			var purchases = ReadPurchases();
+			var pending = purchases.LastOrDefault(p => p.ProductId == productId && p.State == PurchaseState.PaymentPending);
+			if (pending != null && state == PurchaseState.Purchased)
+			{
+				pending.State = state;
+				File.WriteAllText(PurchasesFile, JsonSerializer.Serialize(purchases));
+				return pending;
+			}
 			var purchase = new InAppBillingPurchase
 			{
 				Id = $"GPA.{RandomNumberGenerator.GetInt32(10000):D4}-{RandomNumberGenerator.GetInt32(10000):D4}-{RandomNumberGenerator.GetInt32(10000):D4}-{RandomNumberGenerator.GetInt32(100000):D5}",
 				ProductId = productId,
 				PurchaseToken = Convert.ToHexString(RandomNumberGenerator.GetBytes(32)).ToLowerInvariant(),
-				State = PurchaseState.Purchased,
+				State = state,
 				TransactionDateUtc = DateTime.UtcNow,
 			};
-			var purchases = ReadPurchases();
 			purchases.Add(purchase);
 			File.WriteAllText(PurchasesFile, JsonSerializer.Serialize(purchases));
 			return purchase;
@@ -62,7 +75,7 @@ namespace Plugin.InAppBilling
 		public Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType, IInAppBillingVerifyPurchase verifyPurchase = null) =>
 			Task.FromResult<IEnumerable<InAppBillingPurchase>>(ReadPurchases());
 
-		// A product already paid answers with its paid purchase; any other purchase is not paid.
+		// A product already paid (or pending) answers with that purchase; any other purchase is not paid.
 		public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, IInAppBillingVerifyPurchase verifyPurchase = null)
 		{
 			if(!Catalogue.Any(p => p.ProductId == productId))

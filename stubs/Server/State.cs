@@ -29,6 +29,8 @@ namespace Server
 					state.Communities[name] = community = new Community();
 				community.Name = name;
 				community.Domain = c.GetProperty("Domain").GetString();
+				community.PremiumPlan = c.GetProperty("PremiumPlan").GetString();
+				community.InAppProductIds = c.GetProperty("InAppProductIds").EnumerateArray().Select(p => p.GetString()).ToList();
 				community.Settle();
 			}
 			return state;
@@ -57,6 +59,10 @@ namespace Server
 		public string InstagramUrl { get; set; }
 		public string TwitterUrl { get; set; }
 		public string MerchandiseUrl { get; set; }
+		public string PremiumPlan { get; set; }
+		public List<string> InAppProductIds { get; set; } = new();
+		/// <summary>The store purchases billing has vended: purchase token to member id.</summary>
+		public Dictionary<string, int> Purchases { get; set; } = new();
 		public List<Member> Members { get; set; } = new();
 		public List<Post> Posts { get; set; } = new();
 		public List<Comment> Comments { get; set; } = new();
