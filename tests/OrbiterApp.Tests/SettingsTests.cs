@@ -271,6 +271,7 @@ namespace OrbiterApp.Tests
 			Assert.NotEqual(oldToken, Vega.PushToken);
 			Assert.Equal(Plugin.PushNotification.CrossPushNotification.Current.Token, Vega.PushToken);
 
+			Assert.True(Find<SmartCell>(c => c.Text == "Dark Mode").IsVisible);
 			Switch("Dark Mode", true);
 			WaitFor(() => Said("Theme Change: ") && !SwitchOn("Dark Mode"), "the dismissed confirmation");
 			UserDialogs.Answers.Enqueue("Proceed");
