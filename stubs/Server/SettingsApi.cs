@@ -1,5 +1,6 @@
 // Stand-in for the community server: one's own profile and its choice lists, the account settings,
-// the member's location, and Play Store billing that makes a member premium until a date.
+// the member's location, Play Store billing that makes a member premium until a date, and minimal
+// forms of the Me page's account and the profile page's details (owned by other areas).
 using System;
 using System.Collections.Generic;
 using System.Linq;

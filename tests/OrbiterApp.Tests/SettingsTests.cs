@@ -82,7 +82,7 @@ namespace OrbiterApp.Tests
 			OnMain(() => cell.On = on);
 		}
 
-		static bool SwitchOn(string text) => Find<SmartCell>(c => c.Text == text).On;
+		static bool SwitchOn(string text) => FindAll<SmartCell>(c => c.Text == text).Single().On;
 
 		/// <summary>Types into the editor as a keyboard does: no further than its MaxLength.</summary>
 		static void Key(string text) => OnMain(() =>
@@ -120,6 +120,7 @@ namespace OrbiterApp.Tests
 			SignInToMe();
 			TapCell("Edit Profile");
 			WaitFor(() => Shown is MemberEditPage page && page.Profile.GenderText == "Woman", "the profile editor");
+			Assert.False(Find<SmartCell>(c => c.Detail == "Facial Hair").IsVisible); // the community has no such feature
 
 			Edit("First Name", () =>
 			{
@@ -155,7 +156,6 @@ namespace OrbiterApp.Tests
 			Edit("Email", () => Key("not an address"));
 			Toolbar("Save");
 			WaitFor(() => Said("Oops...: Please enter a valid email address."), "the refusal");
-
 			Assert.Null(Vega.Profile);
 		}
 
@@ -181,9 +181,15 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is MePage && Me.Member.PlaceName == "Tokyo, Tokyo, Japan" && Me.LocationIcon == "pin-security", "the fixed place");
 			Assert.Equal("Tokyo", Vega.City);
 
+			UserDialogs.Answers.Enqueue("Paris, Île-de-France, France");
+			TapCell("Location");
+			WaitFor(() => Me.Member.PlaceName == "Paris, Île-de-France, France" && Vega.City == "Paris", "the nearby place");
+			Assert.Equal("pin-security", Me.LocationIcon);
+
 			UserDialogs.Answers.Enqueue("Automatic (recommended)");
 			TapCell("Location");
-			WaitFor(() => Me.Member.PlaceName == "Paris, Île-de-France, France" && Me.LocationIcon == "pin-3", "the automatic place");
+			WaitFor(() => Me.LocationIcon == "pin-3", "the automatic place");
+			Assert.Equal("Paris, Île-de-France, France", Me.Member.PlaceName);
 		}
 
 		[Fact]
