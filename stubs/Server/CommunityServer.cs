@@ -45,6 +45,8 @@ namespace Server
 			MapPhotoFiles(app);
 			var api = app.MapGroup("/api");
 			MapAccount(api);
+			MapMessages(api);
+			MapPhotos(api);
 			MapSettings(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;

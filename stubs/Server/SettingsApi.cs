@@ -1,6 +1,5 @@
 // Stand-in for the community server: one's own profile and its choice lists, the account settings,
-// the member's location, Play Store billing that makes a member premium until a date, and minimal
-// forms of the Me page's account and the profile page's details (owned by other areas).
+// the member's location, and Play Store billing that makes a member premium until a date.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -97,7 +96,7 @@ namespace Server
 			return labels.Count == 0 ? null : string.Join(", ", labels);
 		}
 
-		/// <summary>The profile as MemberDetails shows it to others.</summary>
+		/// <summary>The profile as MemberDetails shows it to others (for /Member/{id}/Details).</summary>
 		public static Dictionary<string, string> ProfileTexts(Member m)
 		{
 			var texts = new[] { "InterestedIn", "Languages", "Ethnicity", "SocialTags", "LookingFor", "SexualInterests", "BodyTypesLiked", "BodyPartsLiked", "TextField1", "TextField2", "TextField3" }
@@ -248,52 +247,6 @@ namespace Server
 					me.PlanName = c.PremiumPlan;
 				}
 				return Done();
-			});
-
-			// Minimal GET /Member/Account for the Me and plans pages: issue 5 owns it, keep theirs at merge.
-			api.MapGet("/Member/Account", (HttpContext context, bool withPhotos) =>
-			{
-				var (c, me) = (CommunityOf(context), Me(context));
-				lock (c)
-				{
-					var photos = c.Photos.Where(p => p.MemberId == me.Id).OrderByDescending(p => p.DatePosted).ToList();
-					object Shapes(bool isPrivate) => withPhotos ? photos.Where(p => p.IsPrivate == isPrivate).Select(p => PhotoShape(c, p, me)).ToList() : new List<object>();
-					return Json(Merged(MemberShape(c, me, me), new
-					{
-						HasProfilePhoto = me.ProfilePhotoId != null,
-						PublicPhotosCount = photos.Count(p => !p.IsPrivate), PrivatePhotosCount = photos.Count(p => p.IsPrivate),
-						FollowingCount = me.Following.Count, FollowersCount = c.Members.Count(m => !m.Deleted && m.Following.Contains(me.Id)),
-						UnlockedCount = me.Unlocked.Count, BlockedCount = me.Blocked.Count,
-						PlanName = me.IsPremium ? me.PlanName : "Free", me.IsPremium, PremiumEndsOn = When(me.PremiumEndsOn ?? default),
-						PublicPhotos = Shapes(false), PrivatePhotos = Shapes(true),
-						CommunityInfo = new
-						{
-							MembersTotal = c.Members.Count(m => !m.Deleted), MembersOnline = c.Members.Count(m => !m.Deleted && m.IsOnline),
-							c.FacebookUrl, c.InstagramUrl, c.TwitterUrl, c.MerchandiseUrl,
-						},
-					}));
-				}
-			});
-
-			// Minimal GET /Member/{id}/Details so the profile page shows one's edits: issue 6 owns it, keep
-			// theirs at merge (ProfileTexts gives the profile's display texts).
-			api.MapGet("/Member/{id:int}/Details", (HttpContext context, int id) =>
-			{
-				var (c, me) = (CommunityOf(context), Me(context));
-				lock (c)
-				{
-					var m = c.Member(id);
-					if (m == null || Blocked(c, me, id))
-						return Refused("This member is not available.", 404);
-					return Json(Merged(MemberShape(c, m, me), ProfileTexts(m), new
-					{
-						m.City, m.StateAndCountry, Age = Age(m.BirthDate).ToString(), m.Description, Bio = m.Description,
-						JoinDate = When(m.JoinDate), LastConnectionDate = m.LastConnectionDate == null ? (DateTime?)null : When(m.LastConnectionDate.Value),
-						PostsCount = c.Posts.Count(p => p.MemberId == id), FollowingCount = m.Following.Count,
-						FollowersCount = c.Members.Count(f => !f.Deleted && f.Following.Contains(id)), IsFollower = m.Following.Contains(me.Id), m.IsAdmin,
-						PublicPhotosCount = c.Photos.Count(p => p.MemberId == id && !p.IsPrivate), PrivatePhotosCount = c.Photos.Count(p => p.MemberId == id && p.IsPrivate),
-					}));
-				}
 			});
 		}
 	}

@@ -63,10 +63,10 @@ namespace OrbiterApp.Tests
 
 		static MePage Me => (MePage)Shown;
 
-		/// <summary>Taps the row whose caption (Detail) is that, as a table renderer reports a row tap.</summary>
-		static void TapRow(string detail) => OnMain(() =>
+		/// <summary>Taps the row whose caption (Detail, or editor title) is that, as a table renderer reports a row tap.</summary>
+		static void TapRow(string caption) => OnMain(() =>
 		{
-			var cell = Phone.Descendants(Shown).OfType<SmartCell>().First(c => c.Detail == detail && c.IsVisible);
+			var cell = Phone.Descendants(Shown).OfType<SmartCell>().First(c => (c.Detail ?? ProfileField.GetTitle(c)) == caption && c.IsVisible);
 			((ITableViewController)Phone.Descendants(Shown).OfType<TableView>().First()).Model.RowSelected(cell);
 		});
 
@@ -138,13 +138,15 @@ namespace OrbiterApp.Tests
 			Pick("Languages", "Japanese");
 			Edit("Weight", () => Key("65"));
 			Pick("Weight Unit", "Kilograms");
+			Edit("Bio", () => Key("Dark skies hunter."));
 			Back();
-			WaitFor(() => Shown is MePage && Server.CommunityServer.ProfileText(Vega, "Languages") == "French, Japanese", "the save on leaving");
+			WaitFor(() => Shown is MePage && Vega.Description == "Dark skies hunter.", "the save on leaving");
+			var shown = Server.CommunityServer.ProfileTexts(Vega);
+			Assert.Equal(new[] { "170 cm (5' 6\")", "65 kg", "French, Japanese" }, new[] { shown["Height"], shown["Weight"], shown["Languages"] });
 
 			OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First()).Activate());
 			WaitFor(() => Shown is MemberPage page && page.Member?.FirstName == "Vera Lynn", "the profile page");
-			Assert.Equal(new[] { "18", "170 cm (5' 6\")", "65 kg" }, OnMain(() => new[] { ((MemberPage)Shown).Member.Age, ((MemberPage)Shown).Member.Height, ((MemberPage)Shown).Member.Weight }));
-			Assert.Equal("French, Japanese", ((MemberPage)Shown).Member.Languages);
+			Assert.Equal("Dark skies hunter.", ((MemberPage)Shown).Member.Description);
 		}
 
 		[Fact]
