@@ -251,6 +251,7 @@ namespace OrbiterApp.Tests
 			SignInToMe();
 			TapCell("Settings");
 			WaitFor(() => Shown is SettingsPage page && page.SettingsLoaded, "the settings");
+			System.Threading.Thread.Sleep(500); // calls still on their way end before the password changes
 			Vega.Password = "changed elsewhere";
 			Switch("Forward to Email", false);
 			WaitFor(() => Said("Oops...: The user name or password is incorrect.") && SwitchOn("Forward to Email"), "the switch turned back");
