@@ -48,6 +48,7 @@ namespace Server
 			MapMessages(api);
 			MapPhotos(api);
 			MapMember(api);
+			MapSettings(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;
 		}
