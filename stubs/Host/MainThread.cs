@@ -30,21 +30,33 @@ namespace Host
 		void Loop()
 		{
 			SetSynchronizationContext(this);
-			foreach (var (callback, state) in queue.GetConsumingEnumerable())
+			foreach (var work in queue.GetConsumingEnumerable())
 			{
 				if (stopped)
 					return;
-				try
-				{
-					callback(state);
-					AfterWork?.Invoke();
-				}
-				catch (Exception e)
-				{
-					lock (Crashes) Crashes.Add(e);
-					Console.Error.WriteLine($"Unhandled on the main thread: {e}");
-				}
+				Run(work);
 			}
+		}
+
+		void Run((SendOrPostCallback Callback, object State) work)
+		{
+			try
+			{
+				work.Callback(work.State);
+				AfterWork?.Invoke();
+			}
+			catch (Exception e)
+			{
+				lock (Crashes) Crashes.Add(e);
+				Console.Error.WriteLine($"Unhandled on the main thread: {e}");
+			}
+		}
+
+		/// <summary>Runs the next waiting work, if any comes within the time: a nested loop, while the main thread itself waits.</summary>
+		public void RunPending(int milliseconds)
+		{
+			if (!stopped && queue.TryTake(out var work, milliseconds))
+				Run(work);
 		}
 
 		public override void Post(SendOrPostCallback d, object state)

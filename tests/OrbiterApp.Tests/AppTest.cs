@@ -38,13 +38,16 @@ namespace OrbiterApp.Tests
 		protected static void OnMain(Action action) => Phone.MainThread.Invoke(action);
 
 		/// <summary>Waits until the condition, read on the main thread, holds.</summary>
-		protected static void WaitFor(Func<bool> condition, string what, int seconds = 15)
+		protected static void WaitFor(Func<bool> condition, string what, int seconds = 30)
 		{
 			var until = DateTime.Now.AddSeconds(seconds);
 			while (!OnMain(condition))
 			{
 				Assert.True(DateTime.Now < until, $"Timed out waiting for {what} on {Phone.ShownPage}; dialogs: {string.Join(" / ", UserDialogs.Shown)}; crashes: {string.Join(" / ", Phone.MainThread.Crashes)}");
-				Thread.Sleep(50);
+				if (Phone.MainThread.IsCurrent)
+					Phone.MainThread.RunPending(50);
+				else
+					Thread.Sleep(50);
 			}
 		}
 

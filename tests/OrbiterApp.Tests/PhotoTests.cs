@@ -91,7 +91,8 @@ namespace OrbiterApp.Tests
 		/// <summary>On a photo's comments page: the "…" menu, answered with the entry and any further answers.</summary>
 		static void PhotoMenu(params string[] answers)
 		{
-			var dots = OnMain(() => Phone.Descendants(Find<PostView>()).OfType<Button>().First(b => b.GetType() == typeof(Button)));
+			var post = Find<PostView>();
+			var dots = OnMain(() => Phone.Descendants(post).OfType<Button>().First(b => b.GetType() == typeof(Button)));
 			Answer(answers);
 			OnMain(() => dots.SendClicked());
 		}
