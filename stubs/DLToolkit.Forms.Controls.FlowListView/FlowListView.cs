@@ -21,8 +21,8 @@ namespace DLToolkit.Forms.Controls
 		public static readonly BindableProperty FlowEmptyTemplateProperty = BindableProperty.Create(nameof(FlowEmptyTemplate), typeof(DataTemplate), typeof(FlowListView), null, propertyChanged: Reload);
 		public static readonly BindableProperty FlowLoadingTemplateProperty = BindableProperty.Create(nameof(FlowLoadingTemplate), typeof(DataTemplate), typeof(FlowListView), null, propertyChanged: Reload);
 		public static readonly BindableProperty FlowIsLoadingInfiniteEnabledProperty = BindableProperty.Create(nameof(FlowIsLoadingInfiniteEnabled), typeof(bool), typeof(FlowListView), false, propertyChanged: Reload);
-		public static readonly BindableProperty FlowIsLoadingInfiniteProperty = BindableProperty.Create(nameof(FlowIsLoadingInfinite), typeof(bool), typeof(FlowListView), false, BindingMode.TwoWay);
-		public static readonly BindableProperty FlowLoadingCommandProperty = BindableProperty.Create(nameof(FlowLoadingCommand), typeof(ICommand), typeof(FlowListView), null);
+		public static readonly BindableProperty FlowIsLoadingInfiniteProperty = BindableProperty.Create(nameof(FlowIsLoadingInfinite), typeof(bool), typeof(FlowListView), false, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((FlowListView)b).LoadIfAsked());
+		public static readonly BindableProperty FlowLoadingCommandProperty = BindableProperty.Create(nameof(FlowLoadingCommand), typeof(ICommand), typeof(FlowListView), null, propertyChanged: (b, o, n) => ((FlowListView)b).OnLoadingCommandChanged(o as ICommand, n as ICommand));
 		public static readonly BindableProperty FlowTotalRecordsProperty = BindableProperty.Create(nameof(FlowTotalRecords), typeof(int), typeof(FlowListView), 0, propertyChanged: Reload);
 
 		public static void Init()
@@ -51,6 +51,7 @@ namespace DLToolkit.Forms.Controls
 
 		public void ForceReload(bool updateOnly = false)
 		{
+			loadAsked = false;
 			if (FlowItemsSource == null || FlowColumnTemplate == null)
 			{
 				ItemsSource = null;
@@ -98,12 +99,32 @@ namespace DLToolkit.Forms.Controls
 
 		void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
 		{
-			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing)
+			if (!(e.Item is FlowLoadingRow))
 				return;
-			FlowIsLoadingInfinite = true;
-			if (FlowLoadingCommand?.CanExecute(null) == true)
-				FlowLoadingCommand.Execute(null);
+			loadAsked = true;
+			LoadIfAsked();
 		}
+
+		// A loading row that shows while a load still runs asks for the next batch when that load
+		// ends, unless the rows are rebuilt first.
+		bool loadAsked;
+
+		void LoadIfAsked()
+		{
+			if (!loadAsked || FlowIsLoadingInfinite || IsRefreshing || FlowLoadingCommand?.CanExecute(null) != true)
+				return;
+			loadAsked = false;
+			FlowIsLoadingInfinite = true;
+			FlowLoadingCommand.Execute(null);
+		}
+
+		void OnLoadingCommandChanged(ICommand oldCommand, ICommand newCommand)
+		{
+			if (oldCommand != null) oldCommand.CanExecuteChanged -= OnCanExecuteChanged;
+			if (newCommand != null) newCommand.CanExecuteChanged += OnCanExecuteChanged;
+		}
+
+		void OnCanExecuteChanged(object sender, System.EventArgs e) => LoadIfAsked();
 
 		DataTemplate ColumnTemplate(object item)
 		{

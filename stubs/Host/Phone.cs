@@ -26,7 +26,7 @@ namespace Host
 		public static event Action<Page> PageShown;
 
 		static List<Page> shownChain = new List<Page>();
-		static readonly Dictionary<ListView, (int Rows, HashSet<Cell> Appeared)> lists = new Dictionary<ListView, (int, HashSet<Cell>)>();
+		static readonly Dictionary<ListView, (int Rows, Dictionary<object, Cell> Appeared)> lists = new Dictionary<ListView, (int, Dictionary<object, Cell>)>();
 
 		/// <summary>Starts the app as a phone does: the platform first, then App and its start.</summary>
 		public static OrbiterApp.App Start()
@@ -75,7 +75,7 @@ namespace Host
 			yield return element;
 			var children = ((IElementController)element).LogicalChildren.AsEnumerable();
 			if (element is ListView list && lists.TryGetValue(list, out var state))
-				children = children.Concat(new[] { list.HeaderElement, list.FooterElement }.OfType<Element>().Except(children)).Concat(state.Appeared);
+				children = children.Concat(new[] { list.HeaderElement, list.FooterElement }.OfType<Element>().Except(children)).Concat(state.Appeared.Values);
 			if (element is TableView table)
 				children = children.Concat(table.Root.SelectMany(section => section));
 			foreach (var child in children.ToList())
@@ -98,32 +98,37 @@ namespace Host
 				gone.SendDisappearing();
 			var previous = shownChain;
 			shownChain = chain;
+			var changed = ShownPage != chain.Last();
+			ShownPage = chain.Last();
+			// A page's first frame realises its rows, before any answer to a call its Appearing makes
+			// (the in-process server can answer before that call's await).
+			ShowRows();
 			foreach (var shown in chain.Except(previous).ToList())
 				shown.SendAppearing();
 
-			if (ShownPage != chain.Last())
-			{
-				ShownPage = chain.Last();
+			if (changed)
 				PageShown?.Invoke(ShownPage);
-			}
 			ShowRows();
 		}
 
-		/// <summary>The rows of the shown page's lists appear a screenful at a time, as a list renderer realises them.</summary>
+		/// <summary>
+		/// The rows of the shown page's lists appear a screenful at a time, as a list renderer realises
+		/// them: a row's cell is made when its item comes on screen, and kept while it stays there (a
+		/// recycling list's TemplatedItems makes a new cell at each read).
+		/// </summary>
 		static void ShowRows()
 		{
 			foreach (var list in Descendants(ShownPage).OfType<ListView>().ToList())
 			{
 				if (!lists.TryGetValue(list, out var state))
-					lists[list] = state = (ScreenRows, new HashSet<Cell>());
+					lists[list] = state = (ScreenRows, new Dictionary<object, Cell>(ReferenceEqualityComparer.Instance));
 				var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-				state.Appeared.RemoveWhere(cell => !items.Contains(cell));
-				for (var i = 0; i < Math.Min(state.Rows, items.Count); i++)
-				{
-					var cell = items[i];
-					if (state.Appeared.Add(cell))
-						list.SendCellAppearing(cell);
-				}
+				var rows = (items.ListProxy?.Cast<object>() ?? Enumerable.Empty<object>()).Take(state.Rows).Select((item, i) => item ?? i).ToList();
+				foreach (var gone in state.Appeared.Keys.Except(rows, ReferenceEqualityComparer.Instance).ToList())
+					state.Appeared.Remove(gone);
+				for (var i = 0; i < rows.Count; i++)
+					if (!state.Appeared.ContainsKey(rows[i]))
+						list.SendCellAppearing(state.Appeared[rows[i]] = items[i]);
 			}
 		}
 

@@ -300,7 +300,7 @@ namespace Server
 				return Done();
 			});
 
-			api.MapPost("/Member/Follow/{verb}/{id:int}", (HttpContext context, string verb, int id) =>
+			IResult Follow(HttpContext context, int id, bool add)
 			{
 				var (c, me) = (CommunityOf(context), Me(context));
 				lock (c)
@@ -308,22 +308,25 @@ namespace Server
 					var m = c.Member(id);
 					if (m == null || m.Id == me.Id || Blocked(c, me, id))
 						return Refused("You can't follow this member.");
-					if (verb == "remove")
+					if (!add)
 						me.Following.Remove(id);
 					else if (me.Following.Add(id) && m.Setting("NotifyOnNewFollower"))
 						Notify(c, id, me.Id, "started following you");
 					return Done();
 				}
-			});
+			}
+			api.MapPost("/Member/Follow/add/{id:int}", (HttpContext context, int id) => Follow(context, id, true));
+			api.MapPost("/Member/Follow/remove/{id:int}", (HttpContext context, int id) => Follow(context, id, false));
 
-			api.MapPost("/Member/Block/{verb}/{id:int}", (HttpContext context, string verb, int id) =>
+			// A block hides each member from the other; it can be undone only 72 hours after it was made.
+			IResult Block(HttpContext context, int id, bool add)
 			{
 				var (c, me) = (CommunityOf(context), Me(context));
 				lock (c)
 				{
 					if (c.Member(id) == null || id == me.Id)
 						return Refused("You can't block this member.");
-					if (verb == "add")
+					if (add)
 						me.Blocked.TryAdd(id, DateTime.UtcNow);
 					else if (me.Blocked.TryGetValue(id, out var since) && since > DateTime.UtcNow.AddHours(-72))
 						return Refused("A block can't be undone for 72 hours after it was made.");
@@ -331,7 +334,9 @@ namespace Server
 						me.Blocked.Remove(id);
 					return Done();
 				}
-			});
+			}
+			api.MapPost("/Member/Block/add/{id:int}", (HttpContext context, int id) => Block(context, id, true));
+			api.MapPost("/Member/Block/remove/{id:int}", (HttpContext context, int id) => Block(context, id, false));
 
 			api.MapPost("/Photo/UnlockRequest/{memberId:int}", (HttpContext context, int memberId) =>
 			{

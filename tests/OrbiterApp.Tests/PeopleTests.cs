@@ -34,11 +34,8 @@ namespace OrbiterApp.Tests
 		static string[] Listed() => FindAll<Label>(l => l.BindingContext is Member m && l.Text == m.UserName)
 			.Select(l => l.Text).Distinct().OrderBy(n => n).ToArray();
 
-		static void WaitForListed(params string[] names)
-		{
-			try { WaitFor(() => Listed().SequenceEqual(names.OrderBy(n => n)), "the members " + string.Join(", ", names)); }
-			catch (Exception e) { throw new Exception(e.Message + "; listed: " + string.Join(", ", Listed()) + "; title: " + OnMain(() => Shown.Title)); }
-		}
+		static void WaitForListed(params string[] names) =>
+			WaitFor(() => Listed().SequenceEqual(names.OrderBy(n => n)), "the members " + string.Join(", ", names));
 
 		/// <summary>The user puts the finger in a field (a focus the platform reports).</summary>
 		static void Focus(VisualElement view) => OnMain(() =>
@@ -413,6 +410,36 @@ namespace OrbiterApp.Tests
 			Click("Follow");
 			WaitFor(() => Stargazers.Member(4).Following.Contains(1) && ShowsButton("Following"), "the follow back");
 			Assert.Contains(Stargazers.Notifications, n => n.OwnerId == 1 && n.ActorId == 4 && n.Text == "started following you");
+		}
+		[Fact]
+		public void LongListsPageByOffsetAndNotificationsByTheirTimeCursor()
+		{
+			lock (Stargazers)
+				for (var i = 0; i < 25; i++)
+				{
+					if (i < 20)
+					{
+						Stargazers.Members.Add(new Server.Member { Id = 2000 + i, UserName = $"comet{i:00}", Password = "Tail#1", BirthDate = new DateTime(1990, 1, 1) });
+						Stargazers.Member(1).Visitors[2000 + i] = DateTime.UtcNow.AddMinutes(-i);
+					}
+					Stargazers.Notifications.Add(new Server.Notification { Id = 3000 + i, OwnerId = 1, ActorId = 2000 + i % 20, Text = "started following you", DateCreated = DateTime.UtcNow.AddMinutes(-i) });
+				}
+			SignedIn();
+			OpenTab("People");
+			WaitForListed("cassie", "orion");
+			Section("Visitors");
+			WaitFor(() => Shown is ListOfMembersPage && Shown.Title == "Visitors (20)", "the first page of visitors");
+			Phone.ScrollDown(Find<ListView>());
+			Phone.ScrollDown(Find<ListView>());
+			WaitFor(() => Listed().Length == 20, "all the visitors");
+
+			OpenTab("Alerts");
+			Func<int> rows = () => FindAll<Label>(l => l.BindingContext is Post).Select(l => l.BindingContext).Distinct().Count();
+			WaitFor(() => Shown is NotificationsPage && rows() == Phone.ScreenRows, "the first screen of notifications");
+			Phone.ScrollDown(Find<ListView>());
+			Phone.ScrollDown(Find<ListView>());
+			Phone.ScrollDown(Find<ListView>());
+			WaitFor(() => rows() == 25, "all the notifications");
 		}
 	}
 }
