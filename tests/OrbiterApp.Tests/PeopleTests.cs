@@ -394,13 +394,17 @@ namespace OrbiterApp.Tests
 		}
 
 		[Fact]
-		public void ANewFollowerIsNotifiedAndCanFollowBack()
+		public void ANewFollowerIsNotifiedAndCanFollowBackAnAnonymousVisitIsNotListed()
 		{
 			lock (Stargazers)
+			{
 				Stargazers.Member(4).IsOnline = true;
+				Stargazers.Member(1).Settings["AnonymousViewing"] = true;
+			}
 			SignedIn();
 			OpenTab("People");
 			OpenProfile("rigel");
+			Assert.Empty(Stargazers.Member(4).Visitors);
 			Click("Follow");
 			WaitFor(() => Stargazers.Member(1).Following.Contains(4), "the follow");
 
