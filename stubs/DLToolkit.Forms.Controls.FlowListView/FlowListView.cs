@@ -98,11 +98,11 @@ namespace DLToolkit.Forms.Controls
 
 		void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
 		{
-			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing)
+			// A command still running loads nothing more; the loading row that appears after it does.
+			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing || FlowLoadingCommand?.CanExecute(null) != true)
 				return;
 			FlowIsLoadingInfinite = true;
-			if (FlowLoadingCommand?.CanExecute(null) == true)
-				FlowLoadingCommand.Execute(null);
+			FlowLoadingCommand.Execute(null);
 		}
 
 		DataTemplate ColumnTemplate(object item)

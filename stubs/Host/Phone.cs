@@ -128,12 +128,17 @@ namespace Host
 				if (!lists.TryGetValue(list, out var state))
 					lists[list] = state = (ScreenRows, new HashSet<Cell>());
 				var items = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
-				state.Appeared.RemoveWhere(cell => !items.Contains(cell));
-				for (var i = 0; i < Math.Min(state.Rows, items.Count); i++)
+				// A recycling list makes a new cell each time one is asked for; the renderer keeps one per row item.
+				var rows = Enumerable.Range(0, items.Count).Select(i => items.ListProxy[i]).ToList();
+				state.Appeared.RemoveWhere(cell => !rows.Contains(cell.BindingContext));
+				for (var i = 0; i < Math.Min(state.Rows, rows.Count); i++)
 				{
+					if (state.Appeared.Any(cell => cell.BindingContext == rows[i]))
+						continue;
 					var cell = items[i];
-					if (state.Appeared.Add(cell))
-						list.SendCellAppearing(cell);
+					state.Appeared.Add(cell);
+					// The renderer reports the row on its layout pass, after the work already queued.
+					MainThread.Post(() => { if (state.Appeared.Contains(cell)) list.SendCellAppearing(cell); });
 				}
 			}
 		}

@@ -45,6 +45,7 @@ namespace Server
 			MapPhotoFiles(app);
 			var api = app.MapGroup("/api");
 			MapAccount(api);
+			MapFeed(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;
 		}

@@ -63,6 +63,8 @@ namespace Server
 		public List<Photo> Photos { get; set; } = new();
 		public List<Message> Messages { get; set; } = new();
 		public List<Notification> Notifications { get; set; } = new();
+		/// <summary>The post searches made, one entry per search.</summary>
+		public List<string> Searches { get; set; } = new();
 		int lastId;
 
 		public int NewId() => ++lastId;
