@@ -35,6 +35,40 @@ namespace OrbiterApp.Tests
 		static void ShowSection(string name) =>
 			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.StyleId == name)));
 
+		static void Activate(string item) => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == item)).Activate());
+
+		/// <summary>Types the query in the search page and presses the keyboard's search button.</summary>
+		static void Search(string query)
+		{
+			WaitFor(() => Shown is NewsfeedSearchPage, "the search page");
+			Type("SearchBar1", query);
+			OnMain(() => ((ISearchBarController)Shown.FindByName<SearchBar>("SearchBar1")).OnSearchButtonPressed());
+		}
+
+		/// <summary>Taps a link in a text, as the platform reports a tap on its span.</summary>
+		static void TapLink(View within, string text) => OnMain(() =>
+		{
+			var span = Phone.Descendants(within).OfType<HtmlLabel>().SelectMany(l => l.FormattedText.Spans).First(s => s.Text == text);
+			var tap = span.GestureRecognizers.OfType<TapGestureRecognizer>().First();
+			tap.Command.Execute(tap.CommandParameter);
+		});
+
+		/// <summary>Types in the editor once it is open (on Android it opens the keyboard after 300 ms) and presses its button.</summary>
+		static void Edit(string text, string button, int typingMs = 500)
+		{
+			WaitFor(() => Shown is EditorPage, "the editor");
+			System.Threading.Thread.Sleep(typingMs);
+			Type("Editor1", text);
+			Activate(button);
+		}
+
+		/// <summary>Writes a post in the editor the panel opens; the user takes a while, longer than the Global feed is kept (5 s).</summary>
+		static void WritePost(string panel, string text)
+		{
+			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.Text == panel)));
+			Edit(text, "Post", 5000);
+		}
+
 		[Fact]
 		public void J11_ReadsTheGlobalLocalAndFollowingFeeds()
 		{
@@ -50,6 +84,48 @@ namespace OrbiterApp.Tests
 			WaitForPosts("the posts from Toronto", 102, 104, 106);
 			ShowSection("Following");
 			WaitForPosts("the posts of orion and cassie", 102, 103, 106);
+		}
+
+		[Fact]
+		public void J12_SearchesPostsByQueryAndHashtag()
+		{
+			lock (Stargazers)
+				Stargazers.Searches.AddRange(new[] { "refractor", "Perseids", "perseids" });
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			ShowSection("Search");
+			WaitFor(() => Shown is NewsfeedSearchPage page && page.Items.Count == 2, "the popular terms");
+			var terms = OnMain(() => ((NewsfeedSearchPage)Shown).Items.Select(g => g.Key + ": " + string.Join(", ", g)).ToArray());
+			Assert.Equal(new[] { "Popular Hashtags : #meteors, #nebula, #telescope", "Popular Searches: Perseids, refractor" }, terms);
+			Search("clear skies");
+			WaitForPosts("the post matching the query", 102);
+			Assert.Contains("clear skies", Stargazers.Searches);
+
+			TapLink(PostRow(102), "#nebula");
+			WaitFor(() => Shown is NewsfeedPage { Title: "Search Results" }, "the hashtag's page");
+			WaitForPosts("the posts with the hashtag", 102);
+		}
+
+		[Fact]
+		public void J13_WritesAPostOnOnesOwnFeedAndOnAnotherMembersWall()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			WritePost("What's on your mind?", "Saturn's rings tonight!");
+			WaitFor(() => PostIds().Length == 7 && ((NewsfeedPage)Shown).Items[0].Text == "Saturn's rings tonight!", "the new post on top");
+
+			Tap(Find<Label>(l => l.Text == "orion" && (l.BindingContext as Post)?.Id == 102));
+			WaitFor(() => Shown is MemberPage { IsLoadingHeader: false }, "orion's page");
+			ShowSection("Posts");
+			WaitFor(() => Shown is NewsfeedPage { Title: "Posts" }, "orion's wall");
+			WaitForPosts("orion's wall", 102);
+			WritePost("Write on orion's timeline", "Great shot of M42!");
+			WaitFor(() => PostIds().Length == 2, "the new post on the wall");
+			var id = OnMain(PostIds)[0];
+			var post = Stargazers.Posts.Single(p => p.Id == id);
+			Assert.Equal((1, 2, "Great shot of M42!"), (post.MemberId, post.WallMemberId, post.Text));
 		}
 	}
 }
