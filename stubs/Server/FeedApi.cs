@@ -30,8 +30,9 @@ namespace Server
 
 		static IResult Posts(Community c, Member viewer, IEnumerable<Post> posts, long skip, int take)
 		{
+			// An empty page leaves the cursor where it was: without one the app would start again from the newest.
 			var (items, last) = OlderThan(posts, p => p.DateCreated, skip, take);
-			return Json(new { PostItems = items.Select(p => PostShape(c, p, viewer)), LastItemTicks = last, viewer.IsPremium });
+			return Json(new { PostItems = items.Select(p => PostShape(c, p, viewer)), LastItemTicks = last ?? skip, viewer.IsPremium });
 		}
 
 		static double Km(Member a, Member b)

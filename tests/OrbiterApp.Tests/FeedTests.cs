@@ -24,16 +24,27 @@ namespace OrbiterApp.Tests
 		}
 
 		/// <summary>The ids of the posts the shown feed lists, top first.</summary>
-		static int[] PostIds() => ((NewsfeedPage)Shown).Items.Select(p => p.Id).ToArray();
+		static int[] PostIds() => (Shown as NewsfeedPage)?.Items.Select(p => p.Id).ToArray() ?? new int[0];
 
 		/// <summary>Waits until the shown feed lists those posts and has loaded all its pages.</summary>
 		static void WaitForPosts(string what, params int[] ids) => WaitFor(() =>
 			PostIds().SequenceEqual(ids) && Shown.FindByName<SmartFlowListView>("FlowList") is var list && !list.FlowIsLoadingInfinite && list.FlowTotalRecords == ids.Length, what);
 
+		static Post Listed(int id) => (Shown as NewsfeedPage)?.Items.FirstOrDefault(p => p.Id == id) ?? new Post();
+
 		static PostView PostRow(int id) => Find<PostView>(v => (v.BindingContext as Post)?.Id == id);
 
 		static void ShowSection(string name) =>
 			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.StyleId == name)));
+
+		/// <summary>Opens the post's "..." menu; the user's answers are given beforehand.</summary>
+		static void PostMenu(int id, params string[] answers)
+		{
+			foreach (var answer in answers)
+				UserDialogs.Answers.Enqueue(answer);
+			var row = PostRow(id);
+			OnMain(() => Phone.Descendants(row).OfType<Button>().First(b => !(b is SmartButton)).SendClicked());
+		}
 
 		static void Activate(string item) => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == item)).Activate());
 
@@ -126,6 +137,34 @@ namespace OrbiterApp.Tests
 			var id = OnMain(PostIds)[0];
 			var post = Stargazers.Posts.Single(p => p.Id == id);
 			Assert.Equal((1, 2, "Great shot of M42!"), (post.MemberId, post.WallMemberId, post.Text));
+		}
+
+		[Fact]
+		public void J14_EditsMutesHidesAndDeletesFromThePostMenu()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			PostMenu(104, "Edit");
+			Edit("Who is up for the Perseids meetup?", "Done");
+			WaitFor(() => Listed(104).Text == "Who is up for the Perseids meetup? (Edited)", "the edited post");
+			Assert.Contains("YOUR POST: Edit | Mute Notifications | Delete", UserDialogs.Shown);
+
+			PostMenu(104, "Mute Notifications", "For 8 Hours");
+			WaitFor(() => Stargazers.Member(1).MutedPosts.ContainsKey(104), "the post muted");
+			PostMenu(104, "Unmute Notifications");
+			WaitFor(() => !Stargazers.Member(1).MutedPosts.ContainsKey(104), "the post unmuted");
+			Assert.Contains("YOUR POST: Edit | Unmute Notifications | Delete", UserDialogs.Shown);
+
+			PostMenu(101, "Hide This Announcement");
+			WaitForPosts("the feed without the announcement", 102, 103, 104, 105, 106);
+			Assert.Equal((true, false), (Stargazers.Member(1).HiddenStickies.Contains(101), Stargazers.Member(2).HiddenStickies.Contains(101)));
+
+			PostMenu(104, "Delete", "Delete");
+			WaitForPosts("the feed without the post", 102, 103, 105, 106);
+			ShowSection("Local");
+			WaitForPosts("the local feed without the post", 102, 106);
+			Assert.DoesNotContain(Stargazers.Comments, c => c.PostId == 104);
 		}
 	}
 }
