@@ -46,6 +46,31 @@ namespace OrbiterApp.Tests
 			OnMain(() => Phone.Descendants(row).OfType<Button>().First(b => !(b is SmartButton)).SendClicked());
 		}
 
+		/// <summary>Taps the label of a post's row, or clicks its button, with that text.</summary>
+		static void TapInRow(int id, string text)
+		{
+			var row = PostRow(id);
+			var view = OnMain(() => Phone.Descendants(row).OfType<View>().First(v => (v as Label)?.Text == text || (v as Button)?.Text == text));
+			if (view is Button button)
+				OnMain(button.SendClicked);
+			else
+				Tap(view);
+		}
+
+		static void Back() => OnMain(() => Shown.Navigation.PopAsync());
+
+		/// <summary>Adds to the seed a post showing one of the member's photos, as a photo shows in the feeds.</summary>
+		static int PhotoPost(int photoId)
+		{
+			lock (Stargazers)
+			{
+				var photo = Stargazers.Photos.Single(p => p.Id == photoId);
+				var post = new Server.Post { Id = Stargazers.NewId(), MemberId = photo.MemberId, PhotoId = photoId, Text = photo.Caption, DateCreated = photo.DatePosted };
+				Stargazers.Posts.Add(post);
+				return post.Id;
+			}
+		}
+
 		static void Activate(string item) => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == item)).Activate());
 
 		/// <summary>Types the query in the search page and presses the keyboard's search button.</summary>
@@ -165,6 +190,57 @@ namespace OrbiterApp.Tests
 			ShowSection("Local");
 			WaitForPosts("the local feed without the post", 102, 106);
 			Assert.DoesNotContain(Stargazers.Comments, c => c.PostId == 104);
+		}
+
+		[Fact]
+		public void J15_LikesAndUnlikesAPostAndAPhotoPost()
+		{
+			var photoPost = PhotoPost(202);
+			lock (Stargazers)
+				Stargazers.Photos.Single(p => p.Id == 202).Likes.Add(3);
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, photoPost, 103, 104, 105, 106, 101);
+
+			TapInRow(102, "Like");
+			TapInRow(photoPost, "Like");
+			WaitFor(() => Listed(102).LikesAsHumanized == "You like this" && Listed(photoPost).LikesAsHumanized == "You and 1 person like this", "the likes");
+			ShowSection("Following");
+			WaitForPosts("the reloaded posts of orion and cassie", 102, photoPost, 103, 106);
+			Assert.Equal(("Liked", 1, "Liked", 2), OnMain(() => (Listed(102).FeedLikeText, Listed(102).LikesCount, Listed(photoPost).FeedLikeText, Listed(photoPost).LikesCount)));
+
+			TapInRow(photoPost, "You and 1 person like this");
+			WaitFor(() => Shown is ListOfMembersPage { Title: "Likes (2)" } page && page.Items.Count == 2, "the likers");
+			Assert.Equal(new[] { "cassie", "vega" }, OnMain(() => ((ListOfMembersPage)Shown).Items.Select(m => m.UserName).ToArray()));
+			Back();
+			TapInRow(102, "Liked");
+			WaitFor(() => Listed(102).LikesCount == 0 && Stargazers.Posts.Single(p => p.Id == 102).Likes.Count == 0, "the post unliked");
+		}
+
+		[Fact]
+		public void J16_ReadsTheCommentsOfAPostPageByPageAndOfAPhotoThroughItsPost()
+		{
+			var photoPost = PhotoPost(204);
+			lock (Stargazers)
+			{
+				for (var i = 0; i < 30; i++)
+					Stargazers.Comments.Add(new Server.Comment { Id = Stargazers.NewId(), PostId = 103, MemberId = 1 + i % 5, Text = $"Comment {i}", DateCreated = DateTime.UtcNow.AddMinutes(i - 80) });
+				Stargazers.Comments.Add(new Server.Comment { Id = Stargazers.NewId(), PhotoId = 204, MemberId = 2, Text = "Nice tube!", DateCreated = DateTime.UtcNow });
+			}
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, photoPost, 104, 105, 106, 101);
+
+			TapInRow(103, "30 comments");
+			WaitFor(() => Shown is CommentsPage { HasShowPrevious: true } page && page.Items.Count == 24, "the newest comments");
+			string[] Texts() => OnMain(() => ((CommentsPage)Shown).Items.Select(c => c.Text).ToArray());
+			Assert.Equal(Enumerable.Range(6, 24).Select(i => $"Comment {i}"), Texts());
+			Click("Show older comments...");
+			WaitFor(() => ((CommentsPage)Shown).Items.Count == 30, "the older comments");
+			Assert.Equal(Enumerable.Range(0, 30).Select(i => $"Comment {i}"), Texts());
+
+			Back();
+			TapInRow(photoPost, "1 comment");
+			WaitFor(() => Shown is CommentsPage { HasPost: true } page && page.Items.Count == 1, "the photo's comments");
+			Assert.Equal(("Refractor", "Nice tube!"), OnMain(() => (((CommentsPage)Shown).Post.Text, ((CommentsPage)Shown).Items[0].Text)));
 		}
 	}
 }
