@@ -71,6 +71,25 @@ namespace OrbiterApp.Tests
 			}
 		}
 
+		static Comment[] Comments() => (Shown as CommentsPage)?.Items.ToArray() ?? new Comment[0];
+
+		/// <summary>Types in the comment entry, then taps its send icon.</summary>
+		static void SendComment(string text)
+		{
+			var entry = Find<EditorSubmitView>();
+			OnMain(() => entry.Text = text);
+			Tap(OnMain(() => Phone.Descendants(entry).OfType<StackLayout>().Last(l => l.GestureRecognizers.Any())));
+		}
+
+		/// <summary>Long-presses a comment's user name; the user's answers are given beforehand.</summary>
+		static void LongPress(int commentId, params string[] answers)
+		{
+			foreach (var answer in answers)
+				UserDialogs.Answers.Enqueue(answer);
+			var name = Find<Label>(l => (l.BindingContext as Comment)?.Id == commentId && l.Effects.OfType<GesturesEffect>().Any());
+			OnMain(() => name.Effects.OfType<GesturesEffect>().First().InvokeLongPressed(name));
+		}
+
 		static void Activate(string item) => OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First(t => t.Text == item)).Activate());
 
 		/// <summary>Types the query in the search page and presses the keyboard's search button.</summary>
@@ -241,6 +260,90 @@ namespace OrbiterApp.Tests
 			TapInRow(photoPost, "1 comment");
 			WaitFor(() => Shown is CommentsPage { HasPost: true } page && page.Items.Count == 1, "the photo's comments");
 			Assert.Equal(("Refractor", "Nice tube!"), OnMain(() => (((CommentsPage)Shown).Post.Text, ((CommentsPage)Shown).Items[0].Text)));
+		}
+
+		[Fact]
+		public void J17_CommentsOnAPost()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+			TapInRow(102, "2 comments");
+			WaitFor(() => Comments().Length == 2, "the comments");
+
+			SendComment("Which mount do you use?");
+			WaitFor(() => Comments().Length == 3, "the new comment");
+			Assert.Equal(("Which mount do you use?", true, null), OnMain(() => (Comments()[2].Text, Comments()[2].IsAuthor, Find<EditorSubmitView>().Text)));
+			Back();
+			ShowSection("Following");
+			WaitFor(() => Listed(102).CommentsAsHumanized == "3 comments", "the post's count");
+		}
+
+		[Fact]
+		public void J18_ReportsAPostACommentAndAMember()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+			var outbox = Xamarin.Essentials.Email.Outbox;
+			var sent = outbox.Count;
+
+			PostMenu(102, "Report");
+			WaitFor(() => outbox.Count == sent + 1, "the post report");
+			TapInRow(102, "2 comments");
+			LongPress(302, "Report");
+			WaitFor(() => outbox.Count == sent + 2, "the comment report");
+			Back();
+			Tap(Find<Label>(l => l.Text == "orion" && (l.BindingContext as Post)?.Id == 102));
+			WaitFor(() => Shown is MemberPage { IsLoadingHeader: false }, "orion's page");
+			UserDialogs.Answers.Enqueue("Report");
+			OnMain(Find<Button>(b => (b.ImageSource as FileImageSource)?.File == "IcDotsHorizJet24F").SendClicked);
+			WaitFor(() => outbox.Count == sent + 3, "the member report");
+
+			var reports = outbox.Skip(sent).ToList();
+			Assert.All(reports, m => Assert.Equal(new[] { "support@helpdesk.example" }, m.To));
+			Assert.Equal(new[] { "Post Report", "Post Report", "Member Report" }, reports.Select(m => m.Subject));
+			Assert.Contains("https://stargazers.example/Go/Post/102\nPost Text: Clear skies tonight", reports[0].Body);
+			Assert.Contains("(Comment from 3 cassie): https://stargazers.example/Go/Post/102\nComment Text: Jealous, cloudy here.", reports[1].Body);
+			Assert.Contains("orion (2) https://stargazers.example/Member/Details/orion", reports[2].Body);
+		}
+
+		[Fact]
+		public void J19_CopiesEditsLikesAndDeletesComments()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+			TapInRow(102, "2 comments");
+			WaitFor(() => Comments().Length == 2, "the comments");
+
+			LongPress(301, "Copy");
+			WaitFor(() => Xamarin.Essentials.Clipboard.Text == "Stunning! What exposure?", "the copied text");
+			LongPress(301, "Edit");
+			Edit("Stunning! Which exposure?", "Done");
+			WaitFor(() => Comments()[0].Text == "Stunning! Which exposure?", "the edited comment");
+
+			OnMain(Find<Button>(b => (b.BindingContext as Comment)?.Id == 302).SendClicked);
+			Tap(Find<Label>(l => l.Text == "1 like"));
+			WaitFor(() => Shown is ListOfMembersPage { Title: "Likes (1)" } page && page.Items.FirstOrDefault()?.UserName == "vega", "the comment's likers");
+			Back();
+			LongPress(301, "Delete", "Delete");
+			WaitFor(() => Comments().Select(c => c.Id).SequenceEqual(new[] { 302 }), "the own comment deleted");
+
+			Back();
+			TapInRow(104, "1 comment");
+			LongPress(303, "Delete", "Delete");
+			WaitFor(() => Shown is CommentsPage && Comments().Length == 0, "orion's comment deleted by the post's author");
+			Assert.Equal(new[] { "YOUR COMMENT: Copy | Edit | Delete", "COMMENT FROM ORION: Copy | Delete | Report" }, UserDialogs.Shown.Where(d => d.Contains("COMMENT")).Distinct());
+			Assert.Equal(new[] { 302 }, Stargazers.Comments.Select(c => c.Id));
+		}
+
+		[Fact]
+		public void J20_OpensAPostsYouTubeVideo()
+		{
+			SignedIn("vega", "Lyra#2026");
+			var row = PostRow(105);
+			var video = OnMain(() => Phone.Descendants(row).OfType<Grid>().Select(g => g.Children.OfType<FFImageLoading.Forms.CachedImage>().ToList()).Single(images => images.Count == 2));
+			Assert.Equal("https://img.youtube.com/vi/aqz-KE-bpKQ/mqdefault.jpg", OnMain(() => ((UriImageSource)video[0].Source).Uri.ToString()));
+			Tap(video[1]);
+			WaitFor(() => Xamarin.Essentials.Launcher.Opened.LastOrDefault() == "https://www.youtube.com/watch?v=aqz-KE-bpKQ", "the video");
 		}
 	}
 }
