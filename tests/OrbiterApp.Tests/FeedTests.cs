@@ -73,10 +73,12 @@ namespace OrbiterApp.Tests
 
 		static Comment[] Comments() => (Shown as CommentsPage)?.Items.ToArray() ?? new Comment[0];
 
+		static EditorSubmitView CommentEntry() => (Shown as CommentsPage)?.FindByName<EditorSubmitView>("CommentEntry");
+
 		/// <summary>Types in the comment entry, then taps its send icon.</summary>
 		static void SendComment(string text)
 		{
-			var entry = Find<EditorSubmitView>();
+			var entry = OnMain(CommentEntry);
 			OnMain(() => entry.Text = text);
 			Tap(OnMain(() => Phone.Descendants(entry).OfType<StackLayout>().Last(l => l.GestureRecognizers.Any())));
 		}
@@ -114,7 +116,8 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is EditorPage, "the editor");
 			System.Threading.Thread.Sleep(typingMs);
 			Type("Editor1", text);
-			Activate(button);
+			if (button != null)
+				Activate(button);
 		}
 
 		/// <summary>Writes a post in the editor the panel opens; the user takes a while, longer than the Global feed is kept (5 s).</summary>
@@ -272,7 +275,7 @@ namespace OrbiterApp.Tests
 
 			SendComment("Which mount do you use?");
 			WaitFor(() => Comments().Length == 3, "the new comment");
-			Assert.Equal(("Which mount do you use?", true, null), OnMain(() => (Comments()[2].Text, Comments()[2].IsAuthor, Find<EditorSubmitView>().Text)));
+			Assert.Equal(("Which mount do you use?", true, null), OnMain(() => (Comments()[2].Text, Comments()[2].IsAuthor, CommentEntry()?.Text)));
 			Back();
 			ShowSection("Following");
 			WaitFor(() => Listed(102).CommentsAsHumanized == "3 comments", "the post's count");
@@ -318,7 +321,7 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Xamarin.Essentials.Clipboard.Text == "Stunning! What exposure?", "the copied text");
 			LongPress(301, "Edit");
 			Edit("Stunning! Which exposure?", "Done");
-			WaitFor(() => Comments()[0].Text == "Stunning! Which exposure?", "the edited comment");
+			WaitFor(() => Comments().FirstOrDefault()?.Text == "Stunning! Which exposure?", "the edited comment");
 
 			OnMain(Find<Button>(b => (b.BindingContext as Comment)?.Id == 302).SendClicked);
 			Tap(Find<Label>(l => l.Text == "1 like"));
@@ -344,6 +347,80 @@ namespace OrbiterApp.Tests
 			Assert.Equal("https://img.youtube.com/vi/aqz-KE-bpKQ/mqdefault.jpg", OnMain(() => ((UriImageSource)video[0].Source).Uri.ToString()));
 			Tap(video[1]);
 			WaitFor(() => Xamarin.Essentials.Launcher.Opened.LastOrDefault() == "https://www.youtube.com/watch?v=aqz-KE-bpKQ", "the video");
+		}
+
+		[Fact]
+		public void FollowingAndLocalFeedsWithNothingInThemSayWhy()
+		{
+			lock (Stargazers)
+				Stargazers.Member(4).Latitude = Stargazers.Member(4).Longitude = null;
+			SignedIn("rigel", "Blue#giant");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			ShowSection("Following");
+			WaitFor(() => Shows("This feed is empty") && Shows("Grow your network, follow more people"), "the empty Following feed");
+			ShowSection("Local");
+			WaitFor(() => Shows("Could be that no one nearby recently posted, or that the app can't access your location"), "the empty Local feed");
+			Assert.Empty(OnMain(PostIds));
+		}
+
+		[Fact]
+		public void TheGlobalFeedLoadsOlderPagesByTheTimeCursor()
+		{
+			var older = new int[20];
+			lock (Stargazers)
+				for (var i = 0; i < older.Length; i++)
+					Stargazers.Posts.Add(new Server.Post { Id = older[i] = Stargazers.NewId(), MemberId = 5, Text = $"Older {i}", DateCreated = DateTime.UtcNow.AddMinutes(-700 - i) });
+			SignedIn("vega", "Lyra#2026");
+
+			WaitFor(() => PostIds().SequenceEqual(new[] { 102, 103, 104, 105 }.Concat(older.Take(10))), "the first page");
+			var list = Find<SmartFlowListView>();
+			Phone.ScrollDown(list);
+			WaitFor(() => PostIds().Length == 26, "the second page");
+			Phone.ScrollDown(list);
+			Phone.ScrollDown(list);
+			WaitForPosts("every post once, newest first", new[] { 102, 103, 104, 105 }.Concat(older).Concat(new[] { 106, 101 }).ToArray());
+		}
+
+		[Fact]
+		public void ASearchWithoutHitsSaysSoAndAnEmptyOneAsksForKeywords()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			ShowSection("Search");
+			Search("comet");
+			WaitFor(() => Shows("No matches"), "no matches");
+			ShowSection("Following");
+			WaitForPosts("the following feed", 102, 103, 106);
+			ShowSection("Search");
+			Search("");
+			WaitFor(() => Shows("Let's search!") && Shows("Enter your search keywords. We'll look for posts matching them."), "the prompt to search");
+			Assert.Empty(OnMain(PostIds));
+			Assert.Equal(new[] { "comet" }, Stargazers.Searches);
+		}
+
+		[Fact]
+		public void EmptyTextSendsNothingAndAnUnsentCommentIsKeptAsADraft()
+		{
+			SignedIn("vega", "Lyra#2026");
+			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
+
+			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.Text == "What's on your mind?")));
+			Edit("Saturn", null);
+			Type("Editor1", "");
+			Activate("Post");
+			WaitFor(() => Shown is NewsfeedPage, "the editor closed");
+
+			TapInRow(103, " Comment");
+			WaitFor(() => Shown is CommentsPage, "the comments");
+			SendComment("");
+			OnMain(() => CommentEntry().Text = "Half a thought");
+			Back();
+			TapInRow(103, " Comment");
+			WaitFor(() => Shown is CommentsPage && CommentEntry()?.Text == "Half a thought", "the draft");
+			Assert.Equal(6, Stargazers.Posts.Count);
+			Assert.DoesNotContain(Stargazers.Comments, c => c.PostId == 103);
 		}
 	}
 }
