@@ -98,7 +98,6 @@ namespace DLToolkit.Forms.Controls
 
 		void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
 		{
-			// A command still running loads nothing more; the loading row that appears after it does.
 			if (!(e.Item is FlowLoadingRow) || FlowIsLoadingInfinite || IsRefreshing || FlowLoadingCommand?.CanExecute(null) != true)
 				return;
 			FlowIsLoadingInfinite = true;

@@ -58,6 +58,9 @@ namespace Host
 		{
 			stopped = true;
 			queue.Add((_ => { }, null));
+			// The work it is running ends before whoever stops it goes on.
+			if (!IsCurrent)
+				thread.Join();
 		}
 
 		public override void Send(SendOrPostCallback d, object state) => Invoke(() => { d(state); return 0; });

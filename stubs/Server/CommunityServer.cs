@@ -45,6 +45,8 @@ namespace Server
 			MapPhotoFiles(app);
 			var api = app.MapGroup("/api");
 			MapAccount(api);
+			MapMessages(api);
+			MapPhotos(api);
 			MapFeed(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;

@@ -1,5 +1,5 @@
 // Stand-in for the community server: the newsfeeds, post search and searched terms, walls, posts,
-// comments and likes (and the photo likes, comments and details and the member details a feed reaches).
+// comments and likes (the photo likes and comments included).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -351,43 +351,6 @@ namespace Server
 						return Refused("Only the author or the owner of the post can delete this comment.", 403);
 					c.Comments.Remove(comment);
 					return Done();
-				}
-			});
-
-			// What the comments of a photo post show of the photo (the photos area has the full route).
-			api.MapGet("/Photo/{id:int}/Details", (HttpContext context, int id) =>
-			{
-				var (c, me) = (CommunityOf(context), Me(context));
-				lock (c)
-				{
-					var photo = c.Photos.FirstOrDefault(p => p.Id == id && !Blocked(c, me, p.MemberId)
-						&& (!p.IsPrivate || p.MemberId == me.Id || c.Member(p.MemberId)?.Unlocked.Contains(me.Id) == true));
-					return photo == null ? Refused("This photo can't be found.", 404) : Json(new { PhotosItems = new[] { PhotoShape(c, photo, me) } });
-				}
-			});
-
-			// What a member's page needs to open their wall (the people area has the full route).
-			api.MapGet("/Member/{id:int}/Details", (HttpContext context, int id) =>
-			{
-				var (c, me) = (CommunityOf(context), Me(context));
-				lock (c)
-				{
-					var m = c.Member(id);
-					if (m == null)
-						return Refused("This member can't be found.", 404);
-					return Json(new
-					{
-						m.Id, m.UserName, m.FirstName, m.IsOnline, m.PlaceName, m.City, m.StateAndCountry, m.Description, m.IsAdmin,
-						IsFollowing = me.Following.Contains(m.Id),
-						IsFollower = m.Following.Contains(me.Id),
-						IsBlocked = me.Blocked.ContainsKey(m.Id),
-						JoinDate = When(m.JoinDate),
-						PostsCount = c.Posts.Count(p => (p.WallMemberId ?? p.MemberId) == id),
-						FollowingCount = m.Following.Count,
-						FollowersCount = c.Members.Count(o => !o.Deleted && o.Following.Contains(id)),
-						PublicPhotosCount = c.Photos.Count(p => p.MemberId == id && !p.IsPrivate),
-						PrivatePhotosCount = c.Photos.Count(p => p.MemberId == id && p.IsPrivate),
-					});
 				}
 			});
 		}

@@ -19,6 +19,8 @@ namespace OrbiterApp.Tests
 	{
 		protected AppTest()
 		{
+			// The previous test's app ends first, so that none of its work reaches the new device.
+			Phone.End();
 			var device = Path.Combine(Path.GetTempPath(), "orbiter-tests", Guid.NewGuid().ToString("N"));
 			Environment.SetEnvironmentVariable("ORBITER_DEVICE_DIR", device);
 			UserDialogs.Shown.Clear();
