@@ -44,11 +44,7 @@ namespace Host
 				MessagingCenter.Subscribe<Page, PromptArguments>(Theming, Page.PromptSignalName, OnPrompt);
 			}
 			else
-			{
-				// A running app is ended first, as its process is when the phone starts it anew.
-				MainThread.Invoke(() => App?.SignalrClient?.Abort());
-				MainThread.Stop();
-			}
+				End();
 			MainThread = new MainThread();
 			MainThread.AfterWork += Refresh;
 			Device.PlatformServices = new PlatformServices(MainThread);
@@ -62,6 +58,16 @@ namespace Host
 				Refresh();
 				return App;
 			});
+		}
+
+		/// <summary>Ends the running app, as its process ends (and before the phone starts it anew): nothing more of it runs.</summary>
+		public static void End()
+		{
+			if (App == null)
+				return;
+			MainThread.Invoke(() => App?.SignalrClient?.Abort());
+			MainThread.Stop();
+			App = null;
 		}
 
 		public static void Sleep() => MainThread.Invoke(() => App.SendSleep());

@@ -49,6 +49,7 @@ namespace Server
 			MapPhotos(api);
 			MapMember(api);
 			MapSettings(api);
+			MapFeed(api);
 			app.StartAsync().GetAwaiter().GetResult();
 			return App = app;
 		}

@@ -395,27 +395,6 @@ namespace Server
 					});
 				}
 			});
-
-			MapMemberBorrowed(api);
-		}
-
-		/// <summary>
-		/// Routes of other areas (the member's photo grid and wall, the own account) that the profile
-		/// and private-photo jobs reach, in their plainest form: drop them where those areas map them.
-		/// </summary>
-		static void MapMemberBorrowed(RouteGroupBuilder api)
-		{
-			api.MapGet("/Member/{id:int}/Wall", (HttpContext context, int id, long skip, int take) =>
-			{
-				var (c, me) = (CommunityOf(context), Me(context));
-				lock (c)
-				{
-					var posts = c.Posts.Where(p => (p.WallMemberId == id || p.MemberId == id && p.WallMemberId == null) && !Blocked(c, me, p.MemberId))
-						.OrderByDescending(p => p.DateCreated).ToList();
-					var (items, last) = OlderThan(posts, p => p.DateCreated, skip, take);
-					return Json(new { PostItems = items.Select(p => PostShape(c, p, me)), LastItemTicks = last });
-				}
-			});
 		}
 	}
 }
