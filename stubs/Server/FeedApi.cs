@@ -82,6 +82,10 @@ namespace Server
 			if (string.IsNullOrWhiteSpace(payload?.Text))
 				return Refused("The comment is empty.");
 			c.Comments.Add(new Comment { Id = c.NewId(), PostId = postId, PhotoId = photoId, MemberId = me.Id, Text = payload.Text.Trim(), DateCreated = DateTime.UtcNow });
+			if (c.Posts.FirstOrDefault(p => p.Id == postId) is Post post)
+				Notify(c, post.MemberId, me.Id, "commented on your post", postId: post.Id);
+			else if (c.Photos.FirstOrDefault(p => p.Id == photoId) is Photo photo)
+				Notify(c, photo.MemberId, me.Id, "commented on your photo", photoId: photo.Id);
 			return Done();
 		}
 
@@ -178,7 +182,7 @@ namespace Server
 				{
 					if (onMemberId != null && (c.Member(onMemberId.Value) == null || Blocked(c, me, onMemberId.Value)))
 						return Refused("This member can't be found.", 404);
-					c.Posts.Add(new Post
+					var post = new Post
 					{
 						Id = c.NewId(),
 						MemberId = me.Id,
@@ -186,7 +190,10 @@ namespace Server
 						Text = payload.Text.Trim(),
 						DateCreated = DateTime.UtcNow,
 						YouTubeId = YouTube.Match(payload.Text) is { Success: true } m ? m.Groups[1].Value : null,
-					});
+					};
+					c.Posts.Add(post);
+					if (post.WallMemberId != null)
+						Notify(c, post.WallMemberId.Value, me.Id, "posted on your wall", postId: post.Id);
 				}
 				return Done();
 			});
@@ -259,7 +266,12 @@ namespace Server
 				{
 					var (c, me) = (CommunityOf(context), Me(context));
 					lock (c)
-						return Toggle(Visible(c, me).FirstOrDefault(p => p.Id == id)?.Likes, me.Id, like);
+					{
+						var post = Visible(c, me).FirstOrDefault(p => p.Id == id);
+						if (like && post != null && !post.Likes.Contains(me.Id))
+							Notify(c, post.MemberId, me.Id, "likes your post", postId: post.Id);
+						return Toggle(post?.Likes, me.Id, like);
+					}
 				});
 				api.MapPost("/Photo/{id:int}/" + verb, (HttpContext context, int id) =>
 				{

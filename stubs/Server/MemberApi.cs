@@ -13,6 +13,17 @@ namespace Server
 {
 	public static partial class CommunityServer
 	{
+		/// <summary>Adds a notification for its owner, unless the actor is the owner, and tells the owner's live connections.</summary>
+		public static void Notify(Community c, int ownerId, int actorId, string text, string postType = null, int? postId = null, int? photoId = null)
+		{
+			if (ownerId == actorId)
+				return;
+			c.Notifications.Add(new Notification { Id = c.NewId(), OwnerId = ownerId, ActorId = actorId, Text = text, DateCreated = DateTime.UtcNow, PostType = postType, PostId = postId, PhotoId = photoId });
+			var count = c.Notifications.Count(n => n.OwnerId == ownerId);
+			_ = LiveHub.Send(c, ownerId, "UpdateAlertsBadge", count);
+			_ = LiveHub.Send(c, ownerId, "UpdateAlerts", count);
+		}
+
 		static void MapMember(RouteGroupBuilder api)
 		{
 			const double NearbyKm = 500;
@@ -101,14 +112,6 @@ namespace Server
 			IEnumerable<Member> MyType(Community c, Member me, IEnumerable<Member> members) =>
 				me.MyTypeFilterEnabled && me.MyTypeFilter != null ? members.Where(m => Fits(c, me, m, me.MyTypeFilter)) : members;
 
-			// Adds a notification for its owner and tells the owner's live connections.
-			static void Notify(Community c, int ownerId, int actorId, string text, string postType = null)
-			{
-				c.Notifications.Add(new Notification { Id = c.NewId(), OwnerId = ownerId, ActorId = actorId, Text = text, DateCreated = DateTime.UtcNow, PostType = postType });
-				var count = c.Notifications.Count(n => n.OwnerId == ownerId);
-				_ = LiveHub.Send(c, ownerId, "UpdateAlertsBadge", count);
-				_ = LiveHub.Send(c, ownerId, "UpdateAlerts", count);
-			}
 
 			api.MapGet("/Member/{id:int}/Details", (HttpContext context, int id) =>
 			{
@@ -369,6 +372,13 @@ namespace Server
 			{
 				lock (CommunityOf(context))
 					Me(context).Unlocked.Remove(id);
+				return Done();
+			});
+
+			api.MapPost("/Member/ClearNotifications", (HttpContext context) =>
+			{
+				lock (CommunityOf(context))
+					CommunityOf(context).Notifications.RemoveAll(n => n.OwnerId == Me(context).Id);
 				return Done();
 			});
 

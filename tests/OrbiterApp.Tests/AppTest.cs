@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
 using System.Threading;
 using Acr.UserDialogs;
 using Host;
@@ -103,6 +106,15 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Phone.ShownPage is Pages.WhatsNewPage, "what's new");
 			Tap(Find<View>(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
 			WaitFor(() => !(Phone.ShownPage is Pages.WhatsNewPage), "what's new closed");
+		}
+
+		/// <summary>A member sends a text through the server, as their own app does.</summary>
+		protected static void SendAs(string user, string password, string path, string text)
+		{
+			using var http = new HttpClient { BaseAddress = new Uri("https://www.stargazers.example/api/") };
+			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
+			var response = http.PostAsync(path, new StringContent($"{{\"Text\":\"{text}\"}}", Encoding.UTF8, "application/json")).Result;
+			Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
 		}
 
 		protected static void Click(string text) => OnMain(() =>

@@ -132,15 +132,6 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is MemberPage page && page.Member?.UserName == user, "the profile");
 		}
 
-		/// <summary>A member sends a text through the server, as their own app does.</summary>
-		static void SendAs(string user, string password, string path, string text)
-		{
-			using var http = new HttpClient { BaseAddress = new Uri("https://www.stargazers.example/api/") };
-			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
-			var response = http.PostAsync(path, new StringContent($"{{\"Text\":\"{text}\"}}", Encoding.UTF8, "application/json")).Result;
-			Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
-		}
-
 		/// <summary>A photo in the phone's album, for "Pick from Album".</summary>
 		static void PutInAlbum()
 		{
