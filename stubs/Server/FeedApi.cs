@@ -35,16 +35,6 @@ namespace Server
 			return Json(new { PostItems = items.Select(p => PostShape(c, p, viewer)), LastItemTicks = last ?? skip, viewer.IsPremium });
 		}
 
-		static double Km(Member a, Member b)
-		{
-			if (a.Latitude == null || b.Latitude == null)
-				return double.MaxValue;
-			double Rad(double? d) => d.Value * Math.PI / 180;
-			var h = Math.Pow(Math.Sin((Rad(b.Latitude) - Rad(a.Latitude)) / 2), 2)
-				+ Math.Cos(Rad(a.Latitude)) * Math.Cos(Rad(b.Latitude)) * Math.Pow(Math.Sin((Rad(b.Longitude) - Rad(a.Longitude)) / 2), 2);
-			return 12742 * Math.Asin(Math.Sqrt(h));
-		}
-
 		/// <summary>Whether every word of the query is in the post's text.</summary>
 		static bool Matches(Post p, string query) =>
 			query.Split(' ', StringSplitOptions.RemoveEmptyEntries).All(w => p.Text?.Contains(w, StringComparison.OrdinalIgnoreCase) == true);
@@ -110,7 +100,7 @@ namespace Server
 			{
 				var (c, me) = (CommunityOf(context), Me(context));
 				lock (c)
-					return Posts(c, me, Visible(c, me).Where(p => Km(me, c.Member(p.MemberId)) <= LocalKm), skip, take);
+					return Posts(c, me, Visible(c, me).Where(p => Km(c.Member(p.MemberId), me.Latitude, me.Longitude) <= LocalKm), skip, take);
 			});
 
 			api.MapGet("/List/Newsfeed/Network", (HttpContext context, long skip, int take) =>

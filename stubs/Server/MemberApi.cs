@@ -37,15 +37,6 @@ namespace Server
 				{ "languages", "Languages" }, { "relationships", "Relationships" }, { "ethnicities", "Ethnicity" }, { "bodyHair", "BodyHair" }, { "facialHair", "FacialHair" },
 			};
 
-			static double? Km(Member m, double? lat, double? lng)
-			{
-				if (m.Latitude == null || m.Longitude == null || lat == null || lng == null)
-					return null;
-				double rad(double d) => d * Math.PI / 180;
-				var a = Math.Pow(Math.Sin(rad(lat.Value - m.Latitude.Value) / 2), 2)
-					+ Math.Cos(rad(m.Latitude.Value)) * Math.Cos(rad(lat.Value)) * Math.Pow(Math.Sin(rad(lng.Value - m.Longitude.Value) / 2), 2);
-				return 6371 * 2 * Math.Asin(Math.Sqrt(a));
-			}
 			static int Age(Member m)
 			{
 				var (today, age) = (DateTime.UtcNow.Date, DateTime.UtcNow.Year - m.BirthDate.Year);

@@ -13,11 +13,6 @@ namespace Server
 {
 	public static partial class CommunityServer
 	{
-		public class ConversationItemPayload
-		{
-			public string Text { get; set; }
-		}
-
 		static DateTime LastUpdate(Message m) => m.Items.Max(i => i.DateCreated);
 
 		/// <summary>The member's conversations, newest first: not deleted by them, with someone they see.</summary>
@@ -176,7 +171,7 @@ namespace Server
 				}
 			});
 
-			api.MapPost("/Message/{id:int}/AddReply/v2", (HttpContext context, int id, ConversationItemPayload item) =>
+			api.MapPost("/Message/{id:int}/AddReply/v2", (HttpContext context, int id, TextPayload item) =>
 			{
 				var c = CommunityOf(context);
 				var me = Me(context);
@@ -189,7 +184,7 @@ namespace Server
 				}
 			});
 
-			api.MapPost("/Message/NewWithMember/{memberId:int}/v2", (HttpContext context, int memberId, ConversationItemPayload item) =>
+			api.MapPost("/Message/NewWithMember/{memberId:int}/v2", (HttpContext context, int memberId, TextPayload item) =>
 			{
 				var c = CommunityOf(context);
 				var me = Me(context);

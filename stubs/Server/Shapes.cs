@@ -112,6 +112,17 @@ namespace Server
 			return (items, items.Count == 0 ? null : when(items.Last()).Ticks);
 		}
 
+		/// <summary>How far the member is from a place, in km along the earth's surface; null when either is unknown.</summary>
+		public static double? Km(Member m, double? lat, double? lng)
+		{
+			if (m.Latitude == null || m.Longitude == null || lat == null || lng == null)
+				return null;
+			double rad(double d) => d * Math.PI / 180;
+			var a = Math.Pow(Math.Sin(rad(lat.Value - m.Latitude.Value) / 2), 2)
+				+ Math.Cos(rad(m.Latitude.Value)) * Math.Cos(rad(lat.Value)) * Math.Pow(Math.Sin(rad(lng.Value - m.Longitude.Value) / 2), 2);
+			return 6371 * 2 * Math.Asin(Math.Sqrt(a));
+		}
+
 		/// <summary>Whether either member blocked the other: then neither sees the other.</summary>
 		public static bool Blocked(Community c, Member viewer, int otherId) =>
 			viewer.Blocked.ContainsKey(otherId) || c.Member(otherId)?.Blocked.ContainsKey(viewer.Id) == true;

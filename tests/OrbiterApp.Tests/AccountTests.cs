@@ -10,10 +10,7 @@ namespace OrbiterApp.Tests
 	{
 		static App SignInAsVegaOnTheMePage()
 		{
-			var app = StartApp();
-			SignIn("Stargazers", "vega", "Lyra#2026");
-			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
-			CloseWhatsNew();
+			var app = SignedIn();
 			SelectTab("Me");
 			WaitFor(() => Shown is MePage, "the Me page");
 			return app;

@@ -100,6 +100,16 @@ namespace OrbiterApp.Tests
 			tabs.CurrentPage = tabs.Children.First(c => c.Title == title);
 		});
 
+		/// <summary>From the start: signs in to Stargazers, closes what's new and waits for the newsfeed, the first tab.</summary>
+		protected static App SignedIn(string user = "vega", string password = "Lyra#2026")
+		{
+			var app = StartApp();
+			SignIn("Stargazers", user, password);
+			CloseWhatsNew();
+			WaitFor(() => Phone.ShownPage is Pages.NewsfeedPage, "the newsfeed");
+			return app;
+		}
+
 		/// <summary>The first sign-in on a device shows what's new; the user closes it.</summary>
 		protected static void CloseWhatsNew()
 		{

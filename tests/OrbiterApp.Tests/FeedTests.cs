@@ -13,16 +13,6 @@ namespace OrbiterApp.Tests
 {
 	public class FeedTests : AppTest
 	{
-		/// <summary>From the start: signs in to Stargazers and waits for the newsfeed, the first tab.</summary>
-		static App SignedIn(string user, string password)
-		{
-			var app = StartApp();
-			SignIn("Stargazers", user, password);
-			CloseWhatsNew();
-			WaitFor(() => Shown is NewsfeedPage, "the newsfeed");
-			return app;
-		}
-
 		/// <summary>The ids of the posts the shown feed lists, top first.</summary>
 		static int[] PostIds() => (Shown as NewsfeedPage)?.Items.Select(p => p.Id).ToArray() ?? new int[0];
 
@@ -132,7 +122,7 @@ namespace OrbiterApp.Tests
 		{
 			lock (Stargazers)
 				Stargazers.Member(1).PremiumEndsOn = DateTime.UtcNow.AddDays(30);
-			var app = SignedIn("vega", "Lyra#2026");
+			var app = SignedIn();
 
 			WaitForPosts("everyone's posts, newest first", 102, 103, 104, 105, 106, 101);
 			WaitFor(() => app.AccountService.Current.IsPremium == true, "the premium status");
@@ -149,7 +139,7 @@ namespace OrbiterApp.Tests
 		{
 			lock (Stargazers)
 				Stargazers.Searches.AddRange(new[] { "refractor", "Perseids", "perseids" });
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 
 			ShowSection("Search");
@@ -168,7 +158,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J13_WritesAPostOnOnesOwnFeedAndOnAnotherMembersWall()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 
 			WritePost("What's on your mind?", "Saturn's rings tonight!");
@@ -189,7 +179,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J14_EditsMutesHidesAndDeletesFromThePostMenu()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 
 			PostMenu(104, "Edit");
@@ -220,7 +210,7 @@ namespace OrbiterApp.Tests
 			var photoPost = PhotoPost(202);
 			lock (Stargazers)
 				Stargazers.Photos.Single(p => p.Id == 202).Likes.Add(3);
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, photoPost, 103, 104, 105, 106, 101);
 
 			TapInRow(102, "Like");
@@ -248,7 +238,7 @@ namespace OrbiterApp.Tests
 					Stargazers.Comments.Add(new Server.Comment { Id = Stargazers.NewId(), PostId = 103, MemberId = 1 + i % 5, Text = $"Comment {i}", DateCreated = DateTime.UtcNow.AddMinutes(i - 80) });
 				Stargazers.Comments.Add(new Server.Comment { Id = Stargazers.NewId(), PhotoId = 204, MemberId = 2, Text = "Nice tube!", DateCreated = DateTime.UtcNow });
 			}
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, photoPost, 104, 105, 106, 101);
 
 			TapInRow(103, "30 comments");
@@ -268,7 +258,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J17_CommentsOnAPost()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 			TapInRow(102, "2 comments");
 			WaitFor(() => Comments().Length == 2, "the comments");
@@ -284,7 +274,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J18_ReportsAPostACommentAndAMember()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 			var outbox = Xamarin.Essentials.Email.Outbox;
 			var sent = outbox.Count;
@@ -312,7 +302,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J19_CopiesEditsLikesAndDeletesComments()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 			TapInRow(102, "2 comments");
 			WaitFor(() => Comments().Length == 2, "the comments");
@@ -341,7 +331,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void J20_OpensAPostsYouTubeVideo()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			var row = PostRow(105);
 			var video = OnMain(() => Phone.Descendants(row).OfType<Grid>().Select(g => g.Children.OfType<FFImageLoading.Forms.CachedImage>().ToList()).Single(images => images.Count == 2));
 			Assert.Equal("https://img.youtube.com/vi/aqz-KE-bpKQ/mqdefault.jpg", OnMain(() => ((UriImageSource)video[0].Source).Uri.ToString()));
@@ -371,7 +361,7 @@ namespace OrbiterApp.Tests
 			lock (Stargazers)
 				for (var i = 0; i < older.Length; i++)
 					Stargazers.Posts.Add(new Server.Post { Id = older[i] = Stargazers.NewId(), MemberId = 5, Text = $"Older {i}", DateCreated = DateTime.UtcNow.AddMinutes(-700 - i) });
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 
 			WaitFor(() => PostIds().SequenceEqual(new[] { 102, 103, 104, 105 }.Concat(older.Take(10))), "the first page");
 			var list = Find<SmartFlowListView>();
@@ -385,7 +375,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void ASearchWithoutHitsSaysSoAndAnEmptyOneAsksForKeywords()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 
 			ShowSection("Search");
@@ -403,7 +393,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void EmptyTextSendsNothingAndAnUnsentCommentIsKeptAsADraft()
 		{
-			SignedIn("vega", "Lyra#2026");
+			SignedIn();
 			WaitForPosts("the global feed", 102, 103, 104, 105, 106, 101);
 
 			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.Text == "What's on your mind?")));

@@ -43,11 +43,7 @@ namespace OrbiterApp.Tests
 		void OpenInbox(string user = "vega", string password = "Lyra#2026")
 		{
 			Dispose();
-			app = StartApp();
-			SignIn("Stargazers", user, password);
-			WaitFor(() => Shown is WhatsNewPage, "what's new");
-			Tap(Find<FFImageLoading.Svg.Forms.SvgCachedImage>(i => i.GestureRecognizers.Any()));
-			WaitFor(() => app.MainPage is TabbedPage && Shown is NewsfeedPage, "the feeds");
+			app = SignedIn(user, password);
 			OnMain(() => Tabs.CurrentPage = MessagesTab);
 			WaitFor(() => Shown is MessagesPage, "the inbox");
 		}

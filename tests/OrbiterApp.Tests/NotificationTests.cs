@@ -16,10 +16,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void TheAlertsTabListsWhatOthersDidAndDeletesOrClearsIt()
 		{
-			var app = StartApp();
-			SignIn("Stargazers", "vega", "Lyra#2026");
-			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
-			CloseWhatsNew();
+			var app = SignedIn();
 			SelectTab("Alerts");
 			WaitFor(() => Shown is NotificationsPage && Shows("All caught up!"), "the empty list");
 

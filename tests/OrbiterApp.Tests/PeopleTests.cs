@@ -13,15 +13,6 @@ namespace OrbiterApp.Tests
 {
 	public class PeopleTests : AppTest
 	{
-		static void SignedIn(string user = "vega", string password = "Lyra#2026")
-		{
-			StartApp();
-			SignIn("Stargazers", user, password);
-			WaitFor(() => Shown is WhatsNewPage, "the what's new page");
-			Tap(Find<FFImageLoading.Svg.Forms.SvgCachedImage>(i => i.GestureRecognizers.Any()));
-			WaitFor(() => Shown is NewsfeedPage, "the feeds tab");
-		}
-
 		static void OpenTab(string title) => OnMain(() =>
 		{
 			var tabs = (Xamarin.Forms.TabbedPage)Phone.App.MainPage;

@@ -21,15 +21,6 @@ namespace OrbiterApp.Tests
 	{
 		static readonly byte[] Jpeg = { 0xFF, 0xD8, 0xFF, 0xE0, 0, 16, (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 2, 3, 0xFF, 0xD9 };
 
-		static void SignedInAsVega()
-		{
-			StartApp();
-			SignIn("Stargazers", "vega", "Lyra#2026");
-			WaitFor(() => Shown is WhatsNewPage, "what's new");
-			Tap(Find<FFImageLoading.Svg.Forms.SvgCachedImage>());
-			WaitFor(() => Shown is NewsfeedPage, "the feed");
-		}
-
 		static ServerPhoto AddPhoto(int memberId, TimeSpan ago, bool isPrivate = false)
 		{
 			var c = Stargazers;
@@ -103,7 +94,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void BrowsesTheLatestPhotosSectionsAndOpensAPhotosComments()
 		{
-			SignedInAsVega();
+			SignedIn();
 			OpenLatestPhotos();
 
 			WaitFor(() => GridIds().SequenceEqual(new[] { 202, 204, 201 }), "the global photos");
@@ -129,7 +120,7 @@ namespace OrbiterApp.Tests
 			var orions = AddPhoto(2, TimeSpan.FromMinutes(5), isPrivate: true);
 			AddPhoto(3, TimeSpan.FromMinutes(6), isPrivate: true);
 			lock (Stargazers) Stargazers.Member(2).Unlocked.Add(1);
-			SignedInAsVega();
+			SignedIn();
 			OpenLatestPhotos();
 			WaitFor(() => GridIds().Length == 60, "the first page of the global photos");
 			Section("Private");
@@ -153,7 +144,7 @@ namespace OrbiterApp.Tests
 			var rigels = AddPhoto(4, TimeSpan.FromMinutes(120));
 			var views = Stargazers.Member(1).FullSizeViews;
 			lock (Stargazers) views.AddRange(Enumerable.Repeat(DateTime.UtcNow, Server.CommunityServer.FullSizePhotosPerDay - 1));
-			SignedInAsVega();
+			SignedIn();
 			OpenLatestPhotos();
 			WaitFor(() => GridIds().SequenceEqual(new[] { 202, 204, rigels.Id, 201 }), "the global photos");
 
@@ -178,7 +169,7 @@ namespace OrbiterApp.Tests
 		{
 			var old = AddPhoto(4, TimeSpan.FromDays(Server.CommunityServer.FreePhotoDays + 1));
 			lock (Stargazers) Stargazers.Member(1).FullSizeViews.AddRange(Enumerable.Repeat(DateTime.UtcNow, Server.CommunityServer.FullSizePhotosPerDay));
-			SignedInAsVega();
+			SignedIn();
 			OpenLatestPhotos();
 			WaitFor(() => GridIds().SequenceEqual(new[] { 202, 204, 201, -old.Id }), "the global photos, rigel's old one restricted");
 			Assert.NotNull(Find<CachedImage>(i => (i.BindingContext as Models.Photo)?.Id == -old.Id).Transformations);
@@ -193,7 +184,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void UploadsAPublicAndAPrivatePhotoFromTheAlbum()
 		{
-			SignedInAsVega();
+			SignedIn();
 			var me = OpenMe();
 			Assert.False(me.Member.HasProfilePhoto);
 
@@ -223,7 +214,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void ACancelledPickSendsNothingAndTheCameraIsNotAvailable()
 		{
-			SignedInAsVega();
+			SignedIn();
 			var me = OpenMe();
 			var count = Stargazers.Photos.Count;
 
@@ -240,7 +231,7 @@ namespace OrbiterApp.Tests
 		public void ChangesAndRemovesTheProfilePhoto()
 		{
 			lock (Stargazers) Stargazers.Member(1).ProfilePhotoId = 201;
-			SignedInAsVega();
+			SignedIn();
 			var me = OpenMe();
 			Assert.Equal("https://www.stargazers.example/photos/201-icon.jpg", me.Member.IconUrl);
 			var table = OnMain(() => me.FindByName<SmartTableView>("TableView1"));
@@ -264,7 +255,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void ManagesOnesOwnPhotoFromItsCommentsPage()
 		{
-			SignedInAsVega();
+			SignedIn();
 			var me = OpenMe();
 			WaitFor(() => SliderIds(me, "PublicPhotosSlider").SequenceEqual(new[] { 201 }), "vega's photo");
 			Tap(FindAll<PhotoImageView>(v => v.Photo.Id == 201).Single());
@@ -300,7 +291,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void AnotherMembersPhotoOffersOnlyReportAndAReviewIsRequestedOnce()
 		{
-			SignedInAsVega();
+			SignedIn();
 			OpenLatestPhotos();
 			WaitFor(() => GridIds().Length == 3, "the global photos");
 			GridGesture(202);

@@ -39,18 +39,9 @@ namespace OrbiterApp.Tests
 			typeof(LocationService).GetField("LastLocationPolling", statics).SetValue(null, default(DateTime));
 		}
 
-		static App SignInAsVega()
-		{
-			var app = StartApp();
-			SignIn("Stargazers", "vega", "Lyra#2026");
-			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
-			CloseWhatsNew();
-			return app;
-		}
-
 		static App SignInToMe()
 		{
-			var app = SignInAsVega();
+			var app = SignedIn();
 			OpenMe();
 			return app;
 		}
@@ -165,7 +156,7 @@ namespace OrbiterApp.Tests
 		public void SetsTheLocationAutomaticallyOrToAFixedPlace()
 		{
 			Geolocation.DeviceLocation = new Location(48.86, 2.35);
-			SignInAsVega();
+			SignedIn();
 			WaitFor(() => Vega.PlaceName == "Paris, Île-de-France, France", "the place sent after sign-in");
 			Assert.True(Vega.Latitude == 48.86 && Vega.Longitude == 2.35 && Vega.City == "Paris");
 			OpenMe();
