@@ -270,8 +270,9 @@ namespace OrbiterApp.Pages
             }
             else
             {
-                // Clearing the list leaves the reload to the infinite-loading command, which
-                // starts again from the reset cursor.
+                // Resetting the total to 1 and clearing the list leaves the reload to the
+                // infinite-loading command, which starts again from the reset cursor.
+                FlowList.FlowTotalRecords = 1;
                 Items.Clear();
             }
         }

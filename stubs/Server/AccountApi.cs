@@ -1,6 +1,11 @@
-// Stand-in for the community server: sign-in, sign-out, community info and push tokens.
+// Stand-in for the community server: sign-in, sign-out, community info, push tokens, and the web
+// pages that create an account and give a lost password anew.
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Mail;
+using System.Security.Cryptography;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -20,6 +25,64 @@ namespace Server
 			public string OldPassword { get; set; }
 			public string NewPassword1 { get; set; }
 			public string NewPassword2 { get; set; }
+		}
+
+		/// <summary>Why the member may not take that user name, or null when they may.</summary>
+		static string UserNameRefusal(Community c, Member me, string userName)
+		{
+			if (string.IsNullOrEmpty(userName) || userName.Length > 20 || !char.IsLetter(userName[0]) || !userName.All(char.IsLetterOrDigit))
+				return "A user name starts with a letter and has up to 20 letters or digits, with no spaces or symbols.";
+			return c.Members.Any(m => m != me && m.UserName.Equals(userName, StringComparison.OrdinalIgnoreCase)) ? $"The user name {userName} is taken." : null;
+		}
+
+		/// <summary>A plain web page with one form, posted back to its own address; a refusal shows above the form.</summary>
+		static IResult Form(string title, string message, params (string Name, string Label, string Type)[] fields) => Results.Content(
+			$"<!DOCTYPE html><html><head><title>{title}</title></head><body><h1>{title}</h1>"
+			+ (message == null ? "" : $"<p>{WebUtility.HtmlEncode(message)}</p>") + "<form method=\"post\">"
+			+ string.Concat(fields.Select(f => $"<p><label>{f.Label} <input name=\"{f.Name}\" type=\"{f.Type}\"></label></p>"))
+			+ "<p><button type=\"submit\">Send</button></p></form></body></html>", "text/html");
+
+		static IResult RegisterForm(string message = null) =>
+			Form("Create an Account", message, ("UserName", "User name", "text"), ("Password", "Password", "password"), ("Email", "Email", "email"));
+
+		static IResult LostPasswordForm(string message = null) => Form("Lost Password", message, ("UserNameOrEmail", "User name or email", "text"));
+
+		/// <summary>The account pages the app opens in a web view; each success leads to /Account/LogOn.</summary>
+		static void MapAccountPages(WebApplication app)
+		{
+			app.MapGet("/Account/Register", () => RegisterForm());
+			app.MapPost("/Account/Register", async (HttpContext context) =>
+			{
+				var form = await context.Request.ReadFormAsync();
+				string userName = form["UserName"], password = form["Password"], email = form["Email"].ToString().Trim();
+				var c = CommunityOf(context);
+				lock (c)
+				{
+					var refusal = UserNameRefusal(c, null, userName) ?? (string.IsNullOrEmpty(password) ? "The password can't be empty."
+						: !MailAddress.TryCreate(email, out _) ? "Please enter a valid email address." : null);
+					if (refusal != null)
+						return RegisterForm(refusal);
+					c.Members.Add(new Member { Id = c.NewId(), UserName = userName, Password = password, JoinDate = DateTime.UtcNow, Profile = new JsonObject { ["Email"] = email } });
+				}
+				return Results.Redirect("/Account/LogOn");
+			});
+
+			app.MapGet("/Account/LostPassword", () => LostPasswordForm());
+			app.MapPost("/Account/LostPassword", async (HttpContext context) =>
+			{
+				var name = (await context.Request.ReadFormAsync())["UserNameOrEmail"].ToString().Trim();
+				var c = CommunityOf(context);
+				lock (c)
+				{
+					var m = c.Members.FirstOrDefault(m => !m.Deleted && name.Length > 0
+						&& (m.UserName.Equals(name, StringComparison.OrdinalIgnoreCase) || name.Equals((string)m.Profile?["Email"], StringComparison.OrdinalIgnoreCase)));
+					if (m == null)
+						return LostPasswordForm("No member has that user name or email.");
+					m.Password = Convert.ToHexString(RandomNumberGenerator.GetBytes(6)).ToLowerInvariant();
+					c.Mails.Add(new Mail((string)m.Profile?["Email"], m.UserName, m.Password));
+				}
+				return Results.Redirect("/Account/LogOn");
+			});
 		}
 
 		static void MapAccount(RouteGroupBuilder api)
@@ -45,10 +108,8 @@ namespace Server
 				var c = CommunityOf(context);
 				lock (c)
 				{
-					if (newUserName.Length > 20 || !char.IsLetter(newUserName[0]) || !newUserName.All(char.IsLetterOrDigit))
-						return Refused("A user name starts with a letter and has up to 20 letters or digits, with no spaces or symbols.");
-					if (c.Members.Any(m => m != Me(context) && m.UserName.Equals(newUserName, StringComparison.OrdinalIgnoreCase)))
-						return Refused($"The user name {newUserName} is taken.");
+					if (UserNameRefusal(c, Me(context), newUserName) is string refusal)
+						return Refused(refusal);
 					Me(context).UserName = newUserName;
 				}
 				return Done();

@@ -43,6 +43,7 @@ namespace Server
 				Results.Json(State.Notices.TryGetValue(code, out var notices) ? notices : new(), State.Json)).RequireHost(NoticesHost);
 			app.MapHub<LiveHub>("/signalr");
 			MapPhotoFiles(app);
+			MapAccountPages(app);
 			var api = app.MapGroup("/api");
 			MapAccount(api);
 			MapMessages(api);

@@ -23,9 +23,10 @@ namespace Server
 		static readonly Regex Hashtag = new Regex(@"#[A-Za-z]\w{3,}");
 		static readonly Regex YouTube = new Regex(@"(?:youtube\.com/watch\?v=|youtu\.be/)([\w-]{11})");
 
-		/// <summary>The posts the viewer may see, newest first: none by or from blocked members, no hidden announcements.</summary>
+		/// <summary>The posts the viewer may see, newest first: none by or from blocked members, no hidden announcements, no photo post of a photo made private or deleted.</summary>
 		static IEnumerable<Post> Visible(Community c, Member viewer) => c.Posts
-			.Where(p => c.Member(p.MemberId) != null && !Blocked(c, viewer, p.MemberId) && !viewer.HiddenStickies.Contains(p.Id))
+			.Where(p => c.Member(p.MemberId) != null && !Blocked(c, viewer, p.MemberId) && !viewer.HiddenStickies.Contains(p.Id)
+				&& (p.PhotoId == null || c.Photos.Any(ph => ph.Id == p.PhotoId && !ph.IsPrivate)))
 			.OrderByDescending(p => p.DateCreated);
 
 		static IResult Posts(Community c, Member viewer, IEnumerable<Post> posts, long skip, int take)

@@ -116,7 +116,7 @@ namespace Server
 						m.Visitors[me.Id] = DateTime.UtcNow;
 					var photo = c.Photos.FirstOrDefault(p => p.Id == m.ProfilePhotoId);
 					var km = m.Id == me.Id ? null : Km(m, me.Latitude, me.Longitude);
-					return Json(new
+					return Json(Merged(new
 					{
 						m.Id, m.UserName, m.FirstName, m.IsOnline, IsAway = false, m.PlaceName,
 						IsFollowing = me.Following.Contains(m.Id),
@@ -139,7 +139,7 @@ namespace Server
 						IsUnlockRequestPending = c.Notifications.Any(n => n.OwnerId == m.Id && n.ActorId == me.Id && n.PostType == UnlockRequest && !n.IsUnlockAccepted),
 						PublicPhotosCount = c.Photos.Count(p => p.MemberId == m.Id && !p.IsPrivate),
 						PrivatePhotosCount = c.Photos.Count(p => p.MemberId == m.Id && p.IsPrivate),
-					});
+					}, ProfileTexts(m)));
 				}
 			});
 

@@ -120,6 +120,9 @@ namespace Server
 					c.Photos.Add(photo);
 					if (!isPrivate && (isPrimary || me.ProfilePhotoId == null))
 						me.ProfilePhotoId = photo.Id;
+					// A public photo is posted to its owner's timeline too.
+					if (!isPrivate)
+						c.Posts.Add(new Post { Id = c.NewId(), MemberId = me.Id, PhotoId = photo.Id, DateCreated = photo.DatePosted });
 				}
 				return Done();
 			});

@@ -229,16 +229,17 @@ namespace Server
 				return Done();
 			});
 
-			// A store receipt of one of the community's products makes the member premium for the
-			// months its id names, from now or from the end of the plan running; each receipt once.
+			// A store receipt of one of the community's products, whose order the store verifies as paid,
+			// makes the member premium for the months its id names, from now or from the end of the plan
+			// running; each receipt once.
 			api.MapPost("/Billing/ProcessPlayStorePurchase/v2", (HttpContext context, GoogleSubscription receipt) =>
 			{
 				var (c, me) = (CommunityOf(context), Me(context));
 				var product = c.InAppProductIds.FirstOrDefault(p => p.Equals(receipt.productId, StringComparison.OrdinalIgnoreCase));
-				if (product == null || string.IsNullOrEmpty(receipt.purchaseToken) || string.IsNullOrEmpty(receipt.orderId))
-					return Refused("The purchase could not be verified.");
 				lock (c)
 				{
+					if (product == null || string.IsNullOrEmpty(receipt.purchaseToken) || !c.IsPaid(receipt.orderId))
+						return Refused("The purchase could not be verified.");
 					if (c.Purchases.TryGetValue(receipt.purchaseToken, out var owner))
 						return owner == me.Id ? Done() : Refused("This purchase belongs to another account.", 409);
 					c.Purchases[receipt.purchaseToken] = me.Id;

@@ -67,7 +67,8 @@ namespace Server
 				CanEdit = p.MemberId == viewer.Id,
 				p.YouTubeId,
 				PhotoRatingText = photo?.RatingText,
-				OverQuota = 0,
+				// Past the daily quota another member's photo post shows shrunk, with the limit's banner.
+				OverQuota = photo != null && p.MemberId != viewer.Id && FullSizeQuotaReached(viewer) ? 1 : 0,
 			};
 		}
 
@@ -77,7 +78,8 @@ namespace Server
 			DatePosted = When(p.DatePosted),
 			IsProfilePhoto = c.Member(p.MemberId)?.ProfilePhotoId == p.Id,
 			IconUrl = PhotoUrl(c, p, "icon"),
-			FullSizeUrl = PhotoUrl(c, p, "full"),
+			// Past the daily quota another member's photo comes without its full size.
+			FullSizeUrl = p.MemberId != viewer.Id && FullSizeQuotaReached(viewer) ? null : PhotoUrl(c, p, "full"),
 			CommentsCount = c.Comments.Count(cm => cm.PhotoId == p.Id),
 			LikesCount = p.Likes.Count,
 			LikedByViewer = p.Likes.Contains(viewer.Id),

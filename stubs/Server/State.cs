@@ -63,17 +63,29 @@ namespace Server
 		public List<string> InAppProductIds { get; set; } = new();
 		/// <summary>The store purchases billing has vended: purchase token to member id.</summary>
 		public Dictionary<string, int> Purchases { get; set; } = new();
+		/// <summary>The store orders verified as paid. The store answers unpaid: only a test's own call records one.</summary>
+		readonly HashSet<string> paidOrders = new();
 		public List<Member> Members { get; set; } = new();
 		public List<Post> Posts { get; set; } = new();
 		public List<Comment> Comments { get; set; } = new();
 		public List<Photo> Photos { get; set; } = new();
 		public List<Message> Messages { get; set; } = new();
 		public List<Notification> Notifications { get; set; } = new();
+		/// <summary>The mails the server sent, newest last.</summary>
+		public List<Mail> Mails { get; set; } = new();
 		/// <summary>The post searches made, one entry per search.</summary>
 		public List<string> Searches { get; set; } = new();
 		int lastId;
 
 		public int NewId() => ++lastId;
+
+		public void RecordPaidOrder(string orderId)
+		{
+			lock (this)
+				paidOrders.Add(orderId);
+		}
+
+		public bool IsPaid(string orderId) => orderId != null && paidOrders.Contains(orderId);
 
 		/// <summary>Seeded times are given in minutes before now; ids go on after the highest seeded one.</summary>
 		public void Settle()
@@ -90,6 +102,9 @@ namespace Server
 
 		public Member Member(int id) => Members.FirstOrDefault(m => m.Id == id && !m.Deleted);
 	}
+
+	/// <summary>A mail that gives a member their user name and new password.</summary>
+	public record Mail(string To, string UserName, string Password);
 
 	public class Member
 	{

@@ -118,12 +118,13 @@ namespace OrbiterApp.Tests
 			WaitFor(() => !(Phone.ShownPage is Pages.WhatsNewPage), "what's new closed");
 		}
 
-		/// <summary>A member sends a text through the server, as their own app does.</summary>
-		protected static void SendAs(string user, string password, string path, string text)
+		/// <summary>A member sends a text, or with no text a public photo, through the server, as their own app does.</summary>
+		protected static void SendAs(string user, string password, string path, string text, byte[] photo = null)
 		{
 			using var http = new HttpClient { BaseAddress = new Uri("https://www.stargazers.example/api/") };
 			http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user}:{password}")));
-			var response = http.PostAsync(path, new StringContent($"{{\"Text\":\"{text}\"}}", Encoding.UTF8, "application/json")).Result;
+			var response = http.PostAsync(path, photo == null ? new StringContent($"{{\"Text\":\"{text}\"}}", Encoding.UTF8, "application/json")
+				: new MultipartFormDataContent { { new ByteArrayContent(photo), "myPhoto", "photo.jpg" } }).Result;
 			Assert.True(response.IsSuccessStatusCode, response.Content.ReadAsStringAsync().Result);
 		}
 

@@ -340,6 +340,32 @@ namespace OrbiterApp.Tests
 		}
 
 		[Fact]
+		public void J21_PhotosLeaveTheGlobalFeedAndTheDefaultViewIsKept()
+		{
+			SendAs("cassie", "W-shape#5", "Photo/Upload?isPrivate=False&isPrimary=False", null, new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+			var photoPost = Stargazers.Posts.Last().Id;
+			SignedIn();
+			WaitForPosts("the global feed with cassie's photo", photoPost, 102, 103, 104, 105, 106, 101);
+
+			ShowSection("Settings");
+			WaitFor(() => Shown is NewsfeedOptionsPage page && page.SettingsLoaded, "the feed settings");
+			var photos = Find<SmartCell>(c => c.StyleId == "PhotosInNewsfeed");
+			Assert.True(OnMain(() => photos.On));
+			OnMain(() => photos.On = false);
+			WaitFor(() => !Stargazers.Member(1).Setting("PhotosInNewsfeed"), "the setting saved");
+			OnMain(() => Shown.FindByName<Picker>("DefaultViewPicker").SelectedItem = "Following");
+			OnMain(() => ((IMenuItemController)Shown.ToolbarItems.Single()).Activate());
+			WaitFor(() => Shown is NewsfeedPage, "the feed");
+			Assert.Equal("Following", Helpers.Configuration.NewsfeedDefaultView);
+
+			System.Threading.Thread.Sleep(5000); // longer than the Global feed is kept
+			ShowSection("Following");
+			WaitForPosts("the following feed, photos included", photoPost, 102, 103, 106);
+			ShowSection("Global");
+			WaitForPosts("the global feed without photos", 102, 103, 104, 105, 106, 101);
+		}
+
+		[Fact]
 		public void FollowingAndLocalFeedsWithNothingInThemSayWhy()
 		{
 			lock (Stargazers)

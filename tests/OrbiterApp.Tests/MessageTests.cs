@@ -169,6 +169,8 @@ namespace OrbiterApp.Tests
 			Search("zeta");
 			WaitFor(() => ShowsPanel("Can't find any matches"), "no matches");
 			Assert.Empty(Rows());
+			OnMain(() => Shown.FindByName<SmartSearchBar>("SearchBar").Text = "");
+			WaitForRows("cassie", "orion");
 
 			Dispose();
 			Environment.SetEnvironmentVariable("ORBITER_DEVICE_DIR", Path.Combine(Path.GetTempPath(), "orbiter-tests", Guid.NewGuid().ToString("N")));

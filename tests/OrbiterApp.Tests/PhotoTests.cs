@@ -165,13 +165,25 @@ namespace OrbiterApp.Tests
 		}
 
 		[Fact]
-		public void ARestrictedPhotoAndAPhotoPastTheQuotaShowThePaywall()
+		public void ARestrictedPhotoAndPhotosPastTheQuotaShowThePaywall()
 		{
 			var old = AddPhoto(4, TimeSpan.FromDays(Server.CommunityServer.FreePhotoDays + 1));
 			lock (Stargazers) Stargazers.Member(1).FullSizeViews.AddRange(Enumerable.Repeat(DateTime.UtcNow, Server.CommunityServer.FullSizePhotosPerDay));
+			SendAs("cassie", "W-shape#5", "Photo/Upload?isPrivate=False&isPrimary=False", null, Jpeg);
+			var cassies = Stargazers.Photos.Last().Id;
 			SignedIn();
+			var post = Find<PostView>(v => (v.BindingContext as Models.Post)?.PhotoId == cassies);
+			Assert.True(OnMain(() => Shows("Daily full-size photos limit reached. Get Premium")));
+
+			Tap(OnMain(() => Phone.Descendants(post).OfType<Label>().First(l => l.Text == "cassie")));
+			WaitFor(() => Shown is MemberPage && FindAll<CachedImage>(i => (i.BindingContext as Models.Photo)?.Id == cassies).Any(), "cassie's gallery");
+			GridGesture(cassies, longPress: true);
+			WaitFor(() => UserDialogs.Shown.Contains("Premium Plan Required: Sorry, your daily full-size photos limit has been reached"), "the quota paywall on her page");
+			UserDialogs.Shown.Clear();
+			OnMain(() => Shown.Navigation.PopAsync());
+
 			OpenLatestPhotos();
-			WaitFor(() => GridIds().SequenceEqual(new[] { 202, 204, 201, -old.Id }), "the global photos, rigel's old one restricted");
+			WaitFor(() => GridIds().SequenceEqual(new[] { cassies, 202, 204, 201, -old.Id }), "the global photos, rigel's old one restricted");
 			Assert.NotNull(Find<CachedImage>(i => (i.BindingContext as Models.Photo)?.Id == -old.Id).Transformations);
 
 			GridGesture(-old.Id);
@@ -207,6 +219,7 @@ namespace OrbiterApp.Tests
 			TapSliderButton(me, "PrivatePhotosSlider", "AddPhotosBtn");
 			WaitFor(() => SliderIds(me, "PrivatePhotosSlider").Length == 1, "the new private photo in the slider");
 			Assert.True(Stargazers.Photos.Last().IsPrivate);
+			Assert.Equal(new int?[] { uploaded.Id }, Stargazers.Posts.Where(p => p.PhotoId != null).Select(p => p.PhotoId));
 			Assert.Equal("Private Photos (1)", OnMain(() => me.Member.PrivatePhotosHeader));
 			Assert.Equal(uploaded.Id, Stargazers.Member(1).ProfilePhotoId);
 		}

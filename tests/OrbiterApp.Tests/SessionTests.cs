@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using Acr.UserDialogs;
 using Host;
 using OrbiterApp.Controls;
@@ -139,23 +143,62 @@ namespace OrbiterApp.Tests
 			Assert.Empty(app.AccountService.Favorites);
 		}
 
-		[Fact]
-		public void CreateAccountAndLostPasswordPagesLeadBackToSignIn()
+		/// <summary>The web view's browser: posts the form of the page it shows and follows no redirect.</summary>
+		static HttpResponseMessage PostForm(WebView view, params (string, string)[] fields)
 		{
-			StartApp();
+			using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+			var url = OnMain(() => ((UrlWebViewSource)view.Source).Url);
+			Assert.Contains("<form method=\"post\">", http.GetStringAsync(url).Result);
+			return http.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))).Result;
+		}
+
+		/// <summary>The web view follows the page's redirect, which the app's handler sees first.</summary>
+		static void FollowRedirect(WebView view, HttpResponseMessage response)
+		{
+			Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+			var url = new Uri(new Uri(OnMain(() => ((UrlWebViewSource)view.Source).Url)), response.Headers.Location).ToString();
+			OnMain(() => view.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url)));
+		}
+
+		static void SignInOnTheShownPage(string userName, string password)
+		{
+			Type("Username", userName);
+			Type("Password", password);
+			Click("Sign In");
+			WaitFor(() => Phone.App.MainPage is Pages.TabbedPage, "the tabbed page");
+		}
+
+		[Fact]
+		public void CreatesAnAccountAndRecoversALostPasswordOnTheWebPages()
+		{
+			var app = StartApp();
 			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
 			WaitFor(() => Shown is CommunityPage, "the community page");
 			Click("Create Account");
 			var register = Find<WebView>();
 			Assert.Equal("https://www.stargazers.example/Account/Register?inApp=true", OnMain(() => ((UrlWebViewSource)register.Source).Url));
-			OnMain(() => register.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.stargazers.example/account/logon")));
+			var refused = PostForm(register, ("UserName", "Vega"), ("Password", "Sirius#1"), ("Email", "lyra@mail.example"));
+			Assert.Contains("The user name Vega is taken.", refused.Content.ReadAsStringAsync().Result);
+			Assert.Contains("valid email", PostForm(register, ("UserName", "lyra"), ("Password", "Sirius#1"), ("Email", "lyra")).Content.ReadAsStringAsync().Result);
+			FollowRedirect(register, PostForm(register, ("UserName", "lyra"), ("Password", "Sirius#1"), ("Email", "lyra@mail.example")));
 			WaitFor(() => Shown is LoginPage, "the sign-in page");
+			SignInOnTheShownPage("lyra", "Sirius#1");
+			CloseWhatsNew();
 
+			OnMain(() => app.AccountService.SignOutAsync(false));
+			WaitFor(() => Shown is SwitcherPage, "the community list");
+			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
+			WaitFor(() => Shown is CommunityPage, "the community page");
+			Click("Sign In");
+			WaitFor(() => Shown is LoginPage, "the sign-in page");
 			Tap(Find<Label>(l => l.GestureRecognizers.Any()));
 			var lost = Find<WebView>();
 			Assert.Equal("https://www.stargazers.example/Account/LostPassword?inApp=true", OnMain(() => ((UrlWebViewSource)lost.Source).Url));
-			OnMain(() => lost.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.stargazers.example/Account/LogOn")));
+			FollowRedirect(lost, PostForm(lost, ("UserNameOrEmail", "LYRA@mail.example")));
 			WaitFor(() => Shown is LoginPage && UserDialogs.Shown.Any(s => s.StartsWith("Password Reset Completed")), "the reset alert");
+			var mail = Stargazers.Mails.Single();
+			Assert.Equal(("lyra@mail.example", "lyra"), (mail.To, mail.UserName));
+			SignInOnTheShownPage("lyra", mail.Password);
 		}
 
 		[Fact]

@@ -132,12 +132,11 @@ namespace OrbiterApp.Tests
 			Edit("Bio", () => Key("Dark skies hunter."));
 			Back();
 			WaitFor(() => Shown is MePage && Vega.Description == "Dark skies hunter.", "the save on leaving");
-			var shown = Server.CommunityServer.ProfileTexts(Vega);
-			Assert.Equal(new[] { "170 cm (5' 6\")", "65 kg", "French, Japanese" }, new[] { shown["Height"], shown["Weight"], shown["Languages"] });
 
 			OnMain(() => ((IMenuItemController)Shown.ToolbarItems.First()).Activate());
 			WaitFor(() => Shown is MemberPage page && page.Member?.FirstName == "Vera Lynn", "the profile page");
-			Assert.Equal("Dark skies hunter.", ((MemberPage)Shown).Member.Description);
+			var shown = ((MemberPage)Shown).Member;
+			Assert.Equal(new[] { "Dark skies hunter.", "170 cm (5' 6\")", "65 kg", "French, Japanese" }, new[] { shown.Description, shown.Height, shown.Weight, shown.Languages });
 		}
 
 		[Fact]
@@ -294,7 +293,12 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Said("Oops...: Payment seems to be invalid, please try again."), "the store's answer");
 			Assert.False(Vega.IsPremium);
 
-			InAppBillingImplementation.RecordPaidPurchase("orbiter.premium.12months");
+			InAppBillingImplementation.RecordPaidPurchase("orbiter.premium.6months");
+			TapProduct("orbiter.premium.6months");
+			WaitFor(() => Said("Oops...: The purchase could not be verified."), "the server's refusal");
+			Assert.False(Vega.IsPremium);
+
+			Stargazers.RecordPaidOrder(InAppBillingImplementation.RecordPaidPurchase("orbiter.premium.12months").Id);
 			TapProduct("orbiter.premium.12months");
 			WaitFor(() => Said("Success: Your Stargazers Plus plan has been activated."), "the activation", 20);
 			WaitFor(() => Shown is MePage && Me.Member.PlanName == "Stargazers Plus", "the plan on the Me page");
@@ -320,7 +324,7 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Said("Payment Pending: Your payment is still pending."), "the payment still pending");
 			Assert.False(Vega.IsPremium);
 
-			InAppBillingImplementation.RecordPaidPurchase("orbiter.premium.1month");
+			Stargazers.RecordPaidOrder(InAppBillingImplementation.RecordPaidPurchase("orbiter.premium.1month").Id);
 			Back();
 			OpenPlans();
 			WaitFor(() => Said("Success: Your Stargazers Plus plan has been activated."), "the activation");
