@@ -129,15 +129,7 @@ namespace Server
 			{
 				var c = CommunityOf(context);
 				lock (c)
-					return Json(new
-					{
-						MembersTotal = c.Members.Count(m => !m.Deleted),
-						MembersOnline = c.Members.Count(m => !m.Deleted && m.IsOnline),
-						c.FacebookUrl,
-						c.InstagramUrl,
-						c.TwitterUrl,
-						c.MerchandiseUrl,
-					});
+					return Json(CommunityInfoShape(c));
 			});
 
 			api.MapPost("/Account/SignIn/{version}", (HttpContext context, string version) =>

@@ -205,15 +205,7 @@ namespace Server
 						PremiumEndsOn = When(me.PremiumEndsOn ?? DateTime.MinValue),
 						PublicPhotos = Photos(false),
 						PrivatePhotos = Photos(true),
-						CommunityInfo = new
-						{
-							MembersTotal = c.Members.Count(m => !m.Deleted),
-							MembersOnline = c.Members.Count(m => !m.Deleted && m.IsOnline),
-							c.FacebookUrl,
-							c.InstagramUrl,
-							c.TwitterUrl,
-							c.MerchandiseUrl,
-						},
+						CommunityInfo = CommunityInfoShape(c),
 					});
 				}
 			});

@@ -68,9 +68,22 @@ namespace Server
 				p.YouTubeId,
 				PhotoRatingText = photo?.RatingText,
 				// Past the daily quota another member's photo post shows shrunk, with the limit's banner.
-				OverQuota = photo != null && p.MemberId != viewer.Id && FullSizeQuotaReached(viewer) ? 1 : 0,
+				OverQuota = photo != null && PastQuota(photo, viewer) ? 1 : 0,
 			};
 		}
+
+		/// <summary>Whether the viewer, past the daily quota, may not see this other member's photo full size.</summary>
+		static bool PastQuota(Photo p, Member viewer) => p.MemberId != viewer.Id && FullSizeQuotaReached(viewer);
+
+		public static object CommunityInfoShape(Community c) => new
+		{
+			MembersTotal = c.Members.Count(m => !m.Deleted),
+			MembersOnline = c.Members.Count(m => !m.Deleted && m.IsOnline),
+			c.FacebookUrl,
+			c.InstagramUrl,
+			c.TwitterUrl,
+			c.MerchandiseUrl,
+		};
 
 		public static object PhotoShape(Community c, Photo p, Member viewer) => new
 		{
@@ -79,7 +92,7 @@ namespace Server
 			IsProfilePhoto = c.Member(p.MemberId)?.ProfilePhotoId == p.Id,
 			IconUrl = PhotoUrl(c, p, "icon"),
 			// Past the daily quota another member's photo comes without its full size.
-			FullSizeUrl = p.MemberId != viewer.Id && FullSizeQuotaReached(viewer) ? null : PhotoUrl(c, p, "full"),
+			FullSizeUrl = PastQuota(p, viewer) ? null : PhotoUrl(c, p, "full"),
 			CommentsCount = c.Comments.Count(cm => cm.PhotoId == p.Id),
 			LikesCount = p.Likes.Count,
 			LikedByViewer = p.Likes.Contains(viewer.Id),
@@ -87,7 +100,7 @@ namespace Server
 			Member = MemberShape(c, c.Member(p.MemberId), viewer),
 			IsOwner = p.MemberId == viewer.Id,
 			IsPublic = !p.IsPrivate,
-			FullSizeQuotaExceeded = p.MemberId != viewer.Id && FullSizeQuotaReached(viewer),
+			FullSizeQuotaExceeded = PastQuota(p, viewer),
 			p.Guid,
 			p.EligibleForReview,
 			p.RatingText,

@@ -85,7 +85,7 @@ namespace Server
 				paidOrders.Add(orderId);
 		}
 
-		public bool IsPaid(string orderId) => orderId != null && paidOrders.Contains(orderId);
+		public bool IsPaid(string orderId) => paidOrders.Contains(orderId);
 
 		/// <summary>Seeded times are given in minutes before now; ids go on after the highest seeded one.</summary>
 		public void Settle()

@@ -73,17 +73,29 @@ namespace OrbiterApp.Tests
 		protected static void Type(string entryName, string text) => OnMain(() =>
 			Phone.ShownPage.FindByName<InputView>(entryName).Text = text);
 
-		/// <summary>From the start: opens the community and signs in with the name and password.</summary>
-		protected static void SignIn(string community, string userName, string password)
+		/// <summary>From the community list: opens the community's page.</summary>
+		protected static void OpenCommunity(string community)
 		{
 			WaitFor(() => Phone.ShownPage is Pages.SwitcherPage, "the community list");
 			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == community));
 			WaitFor(() => Phone.ShownPage is Pages.CommunityPage, "the community page");
-			Click("Sign In");
-			WaitFor(() => Phone.ShownPage is Pages.LoginPage, "the sign-in page");
+		}
+
+		/// <summary>On the sign-in page: signs in with the name and password.</summary>
+		protected static void SignInOnThePage(string userName, string password)
+		{
 			Type("Username", userName);
 			Type("Password", password);
 			Click("Sign In");
+		}
+
+		/// <summary>From the start: opens the community and signs in with the name and password.</summary>
+		protected static void SignIn(string community, string userName, string password)
+		{
+			OpenCommunity(community);
+			Click("Sign In");
+			WaitFor(() => Phone.ShownPage is Pages.LoginPage, "the sign-in page");
+			SignInOnThePage(userName, password);
 		}
 
 		/// <summary>Taps the settings row with that text, as a table renderer reports a row tap.</summary>

@@ -33,7 +33,7 @@ namespace OrbiterApp.Tests
 		public void ACommunityPageShowsItsCountsLinksAndContact()
 		{
 			StartApp();
-			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
+			OpenCommunity("Stargazers");
 			WaitFor(() => Shown is CommunityPage page && page.CommunityInfo?.MembersTotal == 5 && page.CommunityInfo.MembersOnline == 2, "the members and online counts");
 
 			TapCell("Find Us on Social Media & More");
@@ -160,20 +160,11 @@ namespace OrbiterApp.Tests
 			OnMain(() => view.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url)));
 		}
 
-		static void SignInOnTheShownPage(string userName, string password)
-		{
-			Type("Username", userName);
-			Type("Password", password);
-			Click("Sign In");
-			WaitFor(() => Phone.App.MainPage is Pages.TabbedPage, "the tabbed page");
-		}
-
 		[Fact]
 		public void CreatesAnAccountAndRecoversALostPasswordOnTheWebPages()
 		{
 			var app = StartApp();
-			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
-			WaitFor(() => Shown is CommunityPage, "the community page");
+			OpenCommunity("Stargazers");
 			Click("Create Account");
 			var register = Find<WebView>();
 			Assert.Equal("https://www.stargazers.example/Account/Register?inApp=true", OnMain(() => ((UrlWebViewSource)register.Source).Url));
@@ -182,13 +173,11 @@ namespace OrbiterApp.Tests
 			Assert.Contains("valid email", PostForm(register, ("UserName", "lyra"), ("Password", "Sirius#1"), ("Email", "lyra")).Content.ReadAsStringAsync().Result);
 			FollowRedirect(register, PostForm(register, ("UserName", "lyra"), ("Password", "Sirius#1"), ("Email", "lyra@mail.example")));
 			WaitFor(() => Shown is LoginPage, "the sign-in page");
-			SignInOnTheShownPage("lyra", "Sirius#1");
+			SignInOnThePage("lyra", "Sirius#1");
 			CloseWhatsNew();
 
 			OnMain(() => app.AccountService.SignOutAsync(false));
-			WaitFor(() => Shown is SwitcherPage, "the community list");
-			Tap(Find<FFImageLoading.Forms.CachedImage>(i => (i.BindingContext as Models.Switcher.Community)?.Name == "Stargazers"));
-			WaitFor(() => Shown is CommunityPage, "the community page");
+			OpenCommunity("Stargazers");
 			Click("Sign In");
 			WaitFor(() => Shown is LoginPage, "the sign-in page");
 			Tap(Find<Label>(l => l.GestureRecognizers.Any()));
@@ -198,7 +187,8 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is LoginPage && UserDialogs.Shown.Any(s => s.StartsWith("Password Reset Completed")), "the reset alert");
 			var mail = Stargazers.Mails.Single();
 			Assert.Equal(("lyra@mail.example", "lyra"), (mail.To, mail.UserName));
-			SignInOnTheShownPage("lyra", mail.Password);
+			SignInOnThePage("lyra", mail.Password);
+			WaitFor(() => Phone.App.MainPage is Pages.TabbedPage, "the tabbed page");
 		}
 
 		[Fact]
