@@ -28,9 +28,7 @@ namespace OrbiterApp.Controls
             }
             get
             {
-                // The getter casts to IList, so a value that is only an ICollection passes through
-                // the setter but makes this getter throw.
-                return (IList)GetValue(ItemsSourceProperty);
+                return (ICollection)GetValue(ItemsSourceProperty);
             }
         }
 
@@ -132,8 +130,8 @@ namespace OrbiterApp.Controls
 
         void ItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // A Replace carries both OldItems and NewItems, but only the removal runs here, so the
-            // replacement images are never added.
+            // A Replace or Move carries both OldItems and NewItems: the old images are removed and
+            // the new ones added.
             if (e.OldItems != null)
             {
                 foreach (FFImageLoading.Forms.CachedImage image in e.OldItems)
@@ -141,7 +139,7 @@ namespace OrbiterApp.Controls
                     PhotosLayout.Children.Remove(image);
                 }
             }
-            else if (e.NewItems != null)
+            if (e.NewItems != null)
             {
                 foreach (FFImageLoading.Forms.CachedImage image in e.NewItems)
                 {
@@ -153,13 +151,20 @@ namespace OrbiterApp.Controls
                     }
                     else
                     {
-                        // A removal never re-runs this check, so once shown the more button stays
-                        // visible until ItemsSource is set again.
                         MorePhotosBtn.IsVisible = true;
                     }
                 }
             }
-            else if (e.NewItems == null)
+            else if (e.OldItems != null)
+            {
+                // A removal shows the next hidden images in its place and updates the more button.
+                foreach (var image in ItemsSource.Cast<FFImageLoading.Forms.CachedImage>().Where(i => !PhotosLayout.Children.Contains(i)).Take(ItemsToShow - PhotosLayout.Children.Count).ToList())
+                {
+                    AddImageToPhotosLayout(image);
+                }
+                MorePhotosBtn.IsVisible = ItemsSource.Count > ItemsToShow;
+            }
+            else
             {
                 // Reached for Reset, which carries neither item list, such as after Clear() on an
                 // ObservableCollection.
@@ -167,6 +172,7 @@ namespace OrbiterApp.Controls
                 {
                     PhotosLayout.Children.Clear();
                 }
+                MorePhotosBtn.IsVisible = ItemsSource.Count > ItemsToShow;
             }
         }
 
@@ -190,19 +196,25 @@ namespace OrbiterApp.Controls
         void AddImageToPhotosLayout(FFImageLoading.Forms.CachedImage image)
         {
             // One recognizer instance is shared by every thumbnail; the sender of Tapped tells
-            // which one was hit.
-            image.GestureRecognizers.Add(_photoTapGestureRecognizer);
+            // which one was hit. An image shown again keeps the one it has.
+            if (!image.GestureRecognizers.Contains(_photoTapGestureRecognizer))
+                image.GestureRecognizers.Add(_photoTapGestureRecognizer);
             PhotosLayout.Children.Add(image);
         }
 
         /// <summary>
-        /// Dispose detaches only this cell's own handlers and the collection subscription, so a
-        /// disposed cell stops reacting to property and collection changes.
+        /// Dispose detaches this cell's own handlers, the collection subscription and the shown
+        /// images' recognizer, so a disposed cell stops reacting and is not kept by the images.
         /// </summary>
         public void Dispose()
         {
             PropertyChanged -= PhotoSliderCellPropertyChanged;
             PropertyChanging -= PhotoSliderCellPropertyChanging;
+
+            foreach (var image in PhotosLayout.Children)
+            {
+                image.GestureRecognizers.Remove(_photoTapGestureRecognizer);
+            }
 
             if (ItemsSource is INotifyCollectionChanged collectionChangingSource)
             {

@@ -246,9 +246,9 @@ namespace OrbiterApp.Controls
             }
             else if (propertyName == nameof(Badges))
             {
-                // An empty string leaves the labels as they are; earlier badge text is not
-                // cleared.
-                if (Badges.Length == 0)
+                // No badges at all leave the labels as they are; an empty string clears earlier
+                // badge text.
+                if (Badges == null)
                 {
                     return;
                 }
@@ -263,13 +263,17 @@ namespace OrbiterApp.Controls
                     {
                         if (label is Label obj)
                         {
-                            // Badges match tabs by position; a missing, empty or "0" entry adds no
-                            // badge, e.g. "2,,0" only marks the first tab.
+                            // Badges match tabs by position; a missing, empty or "0" entry shows the
+                            // plain section name, e.g. "2,,0" only marks the first tab.
                             if (index < badges.Count && badges[index].Length > 0 && badges[index] != "0")
                             {
                                 // Rebuilt from StyleId each time, so repeated updates never stack
                                 // suffixes.
                                 obj.Text = $"{obj.StyleId} ({badges[index]})";
+                            }
+                            else
+                            {
+                                obj.Text = obj.StyleId;
                             }
 
                             index++;

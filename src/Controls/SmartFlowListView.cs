@@ -130,6 +130,10 @@ namespace OrbiterApp.Controls
             await Device.InvokeOnMainThreadAsync(() =>
             {
                 try { 
+                    // A view sits in one layout at a time, so the panels leave the stack built for
+                    // an earlier error, or the header, before they are placed again.
+                    if (Header is StackLayout shown && shown.Children.Contains(ErrorPanel))
+                        shown.Children.Clear();
                     switch (panelType)
                     {
                         // This was implemented to allow the info panel to be Updated while the error panel was displayed
@@ -140,6 +144,7 @@ namespace OrbiterApp.Controls
                         // panel stays visible during an error.
                         case PanelType.ErrorPanel:
                             if (InfoPanel != null && keepInfoPanel) {
+                                Header = null;
                                 var stack = new StackLayout { Orientation = StackOrientation.Vertical };
                                 stack.Children.Add(InfoPanel);
                                 stack.Children.Add(ErrorPanel);
@@ -169,10 +174,9 @@ namespace OrbiterApp.Controls
         {
             FetchException = fetchException;
             await ShowHeaderAsync(PanelType.ErrorPanel, keepInfoPanel);
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                ScrollTo(Header, ScrollToPosition.Start, false); // Scroll to the header
-            });
+            // The header is not a list item; scrolling to the first row at the start brings the list
+            // back to its top, where the header is.
+            ScrollToFirst(ScrollToPosition.Start, false);
         }
 
         /// <summary>

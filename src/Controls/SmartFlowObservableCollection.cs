@@ -30,17 +30,18 @@ namespace OrbiterApp.Controls
         public virtual void InsertRange(int index, IEnumerable<T> items)
         {
             // Writing to Items directly skips per-item notifications; one Add event covering all
-            // items is raised afterwards.
+            // items at their index is raised afterwards.
             _disableOnCollectionChanged = true; // don't need event change now
             int _ind = index;
-            foreach (var item in items)
+            var inserted = new List<T>(items);
+            foreach (var item in inserted)
             {
                 Items.Insert(_ind, item);
                 _ind++;
             }
             _disableOnCollectionChanged = false;
             // Now fire the event
-            NotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items));
+            NotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, inserted, index));
         }
 
         public SmartFlowObservableCollection() : base()

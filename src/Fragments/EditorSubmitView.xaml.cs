@@ -114,12 +114,13 @@ namespace OrbiterApp.Fragments
         }
 
         /// <summary>
-        /// Losing focus returns to Ready even while Sending, which unlocks input before the send
-        /// finishes.
+        /// Losing focus returns to Ready, except while Sending, where input stays locked until the
+        /// owner sets CurrentState.
         /// </summary>
         void OnEntryUnfocused(object sender, FocusEventArgs e)
         {
-            CurrentState = States.Ready;
+            if (CurrentState != States.Sending)
+                CurrentState = States.Ready;
         }
 
         /// <summary>

@@ -115,6 +115,8 @@ namespace OrbiterApp.Fragments
             (bindable as MemberWithPresenceView).OnPropertyChanged("DotSize");
             (bindable as MemberWithPresenceView).OnPropertyChanged("DotSizeWithBorder");
             (bindable as MemberWithPresenceView).OnPropertyChanged("DotSizeWithBorderMargin");
+            (bindable as MemberWithPresenceView).OnPropertyChanged("LoadingImage");
+            (bindable as MemberWithPresenceView).OnPropertyChanged("ErrorImage");
         }
 
         private static void OnInactivityChanged(BindableObject bindable, object oldValue, object newValue)

@@ -205,8 +205,11 @@ namespace OrbiterApp.Tests
 			OpenRow("orion");
 
 			WaitForBubbles(Enumerable.Range(5, 14).Select(i => (i % 2 == 0 ? "me: " : "") + $"Star {i}").ToArray());
+			System.Collections.Specialized.NotifyCollectionChangedEventArgs inserted = null;
+			OnMain(() => ((ConversationPage)Shown).Items.CollectionChanged += (s, e) => inserted = e);
 			ClickOnScreen(b => b.Text == "Show older messages");
 			WaitFor(() => Bubbles().Length == 20, "the older messages");
+			Assert.Equal((0, 6), (inserted.NewStartingIndex, inserted.NewItems.Count));
 			Assert.Equal(new[] { "How do you collimate a Dob?", "me: With a laser collimator, takes five minutes.", "Star 1", "me: Star 2" }, Bubbles().Take(4));
 			Assert.False(OnScreen().OfType<Button>().Any(b => b.Text == "Show older messages" && b.IsVisible));
 		}
