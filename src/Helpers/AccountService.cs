@@ -144,8 +144,10 @@ namespace OrbiterApp.Helpers
 			}
 
 			// Only MemberId is cleared. Community, user name and password stay saved, so
-			// IsSignedIn becomes false while the stored login can still be reused.
+			// IsSignedIn becomes false while the stored login can still be reused. The next
+			// sign-in sets the services up again, so its live connection carries its own login.
 			Current.MemberId = null;
+			_backendServicesInitializedFor = null;
 			await SaveToSecureStorageAsync();
 
 			// Pages are cleaned up before MainPage is replaced, while the old tab and navigation
@@ -233,8 +235,8 @@ namespace OrbiterApp.Helpers
 			}
 
 			// Re-initializing for the same community is skipped, so the existing SignalR client
-			// and REST setup are kept. Switching communities replaces App.SignalrClient without
-			// stopping the old one; SignOutAsync aborts it.
+			// and REST setup are kept. Switching communities stops the old SignalR client before
+			// it is replaced.
 			if (_backendServicesInitializedFor == communityName)
 			{
 				return;
@@ -244,6 +246,7 @@ namespace OrbiterApp.Helpers
 			var community = GetCommunity(communityName);
 			RestClients.Init(new Uri($"https://www.{community.Domain}/api"), community.Name);
 
+			this.App.SignalrClient?.Abort();
 			this.App.SignalrClient = new SignalrClient(new Uri($"https://www.{community.Domain}/"));
 		}
 
@@ -597,11 +600,17 @@ namespace OrbiterApp.Helpers
 
 			try
 			{
-				// A failed community switch is ignored, so the message is still requested in
-				// whatever community is currently shown.
 				await NavigateToCommunity(communityName);
 			}
-			catch { }
+			catch (Exception ex)
+			{
+				// A failed community switch has left the sign-in half changed, so the member is
+				// told why and signed out to the community list; no message is requested.
+				_navigateToMessageInvoked = false;
+				await UserDialogs.Instance.AlertAsync(ex.Message, "Oops...", "Dismiss");
+				await SignOutAsync(false);
+				return;
+			}
 
 			if (Device.RuntimePlatform == Device.Android)
 			{

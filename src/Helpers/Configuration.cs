@@ -116,7 +116,7 @@ namespace OrbiterApp.Helpers
                 // A resource defined as OnPlatform<T> yields the entry for the current platform; a
                 // plain value falls to the cast catch and is read directly.
                 var valueOnPlatform = (OnPlatform<T>)OrbiterApp.App.Current.Resources[key];
-                value = valueOnPlatform.Platforms.FirstOrDefault(p => p.Platform.FirstOrDefault() == Device.RuntimePlatform).Value;
+                value = valueOnPlatform.Platforms.FirstOrDefault(p => p.Platform.FirstOrDefault() == Device.RuntimePlatform)?.Value;
             }
             catch (KeyNotFoundException)
             { }

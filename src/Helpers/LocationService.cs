@@ -78,8 +78,8 @@ namespace OrbiterApp.Helpers
         {
             if (LastLocation == null)
             {
-                // Without a known location and no placemark, nothing is sent.
-                if (customPlacemark == null) return;
+                // Without a known location and no placemark with a location, nothing is sent.
+                if (customPlacemark?.Placemark?.Location == null) return;
                 if (customPlacemark?.Placemark?.Location != null)
                 {
                     LastLocation = customPlacemark.Placemark.Location;
@@ -94,8 +94,8 @@ namespace OrbiterApp.Helpers
                 Latitude = LastLocation.Latitude,
                 Longitude = LastLocation.Longitude,
                 Accuracy = LastLocation.Accuracy,
-                PlaceName = customPlacemark?.PlaceName ?? LastCustomPlacemark.PlaceName,
-                CountryCode = customPlacemark?.Placemark?.CountryCode ?? LastCustomPlacemark.Placemark.CountryCode
+                PlaceName = customPlacemark?.PlaceName ?? LastCustomPlacemark?.PlaceName,
+                CountryCode = customPlacemark?.Placemark?.CountryCode ?? LastCustomPlacemark?.Placemark?.CountryCode
             };
             await Data.Update(api => api.UpdateLocation(payload, updatePlaceName));
             MessagingCenter.Send(new Member(), "MePageUpdated");

@@ -16,9 +16,9 @@ namespace OrbiterApp.Helpers
 
         public static int? ToNullableInt(this string s)
         {
-            // Parsed as decimal so "3.7" gives 3 by truncation; values outside int range throw
-            // OverflowException.
-            if (decimal.TryParse(s, out decimal i)) return (int)i;
+            // Parsed as decimal so "3.7" gives 3 by truncation; values outside int range give null
+            // like any other text that is no number.
+            if (decimal.TryParse(s, out decimal i) && i >= int.MinValue && i <= int.MaxValue) return (int)i;
             return null;
         }
 

@@ -88,6 +88,7 @@ namespace OrbiterApp.Models
             OnPropertyChanged(nameof(FeedLikeImage));
             OnPropertyChanged(nameof(LikesCount));
             OnPropertyChanged(nameof(HasLikes));
+            OnPropertyChanged(nameof(IsSeparatorVisible));
             OnPropertyChanged(nameof(LikesAsHumanized));
         }
 

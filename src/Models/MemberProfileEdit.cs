@@ -368,9 +368,9 @@ namespace OrbiterApp.Models
 
         public string BirthDateText
         {
-            // Converts to local time before formatting, so a value with Unspecified kind is
-            // treated as UTC by ToLocalTime.
-            get { return BirthDate.ToLocalTime().ToString("MMMM dd, yyyy"); }
+            // A birth date is a calendar date, so it is formatted as it is, with no time zone
+            // conversion that could move it to the day before.
+            get { return BirthDate.ToString("MMMM dd, yyyy"); }
         }
         public string InterestedInText
         {

@@ -21,12 +21,12 @@ namespace OrbiterApp.Models
         [JsonProperty("downtime")]
         public bool Downtime { get; set; }
         /// <summary>
-        /// Kept as strings; defaults "1" and "999" apply when the JSON leaves out the field,
-        /// covering all versions.
+        /// Kept as strings; defaults "1.0.0" and "999.0.0" apply when the JSON leaves out the
+        /// field, covering all versions.
         /// </summary>
         [JsonProperty("versionMin")]
-        public string VersionMin { get; set; } = "1";
+        public string VersionMin { get; set; } = "1.0.0";
         [JsonProperty("versionMax")]
-        public string VersionMax { get; set; } = "999";
+        public string VersionMax { get; set; } = "999.0.0";
     }
 }

@@ -94,8 +94,7 @@ namespace OrbiterApp.Models {
 		[JsonIgnore] public string NotificationText {
 			get {
 				if (!IsNotification) return null;
-				// Throws if a notification arrives with null Text.
-				return Text.Trim() + ".";
+				return Text?.Trim() + ".";
 			}
 		}
 		[JsonIgnore] public bool HasFollowButton { get { return IsNotification && !HasUnlockButtons && !PhotoId.HasValue && !PostId.HasValue; } }
@@ -260,6 +259,8 @@ namespace OrbiterApp.Models {
 			OnPropertyChanged("FeedLikeColor");
 			OnPropertyChanged("LikesCount");
 			OnPropertyChanged("HasLikes");
+			OnPropertyChanged("HasLikesOrComments");
+			OnPropertyChanged("IsSeparatorVisible");
 			OnPropertyChanged("LikesAsHumanized");
 		}
 

@@ -213,17 +213,22 @@ namespace OrbiterApp.Pages
 
             // Reset pagination
 
+            var (shownFirstTicks, shownLastTicks) = (firstItemTicks, lastItemTicks);
             firstItemTicks = lastItemTicks = 0;
 
             var newItems = await FetchFlowListItems(true);
 
-            // Repopulate only if we have new comments
+            // Repopulate with whatever the server has now, even nothing
 
-            if (newItems?.Count > 0)
+            if (newItems != null)
             {
-                // On an empty or failed reload the existing comments stay, so a network error
-                // doesn't blank the list.
                 Items.Repopulate(newItems);
+            }
+            else
+            {
+                // On a failed reload the existing comments stay with their cursors, so a network
+                // error doesn't blank the list and the next send fetches only newer comments.
+                (firstItemTicks, lastItemTicks) = (shownFirstTicks, shownLastTicks);
             }
         }
 
@@ -573,7 +578,10 @@ namespace OrbiterApp.Pages
 
             // Adjust pointers
 
-            firstItemTicks = response.FirstItemTicks ?? firstItemTicks;
+            // The backward cursor moves only with an older page or the first one, so a forward
+            // fetch after sending leaves "Show older comments" paging from the oldest shown.
+            if (reverse || firstItemTicks == 0)
+                firstItemTicks = response.FirstItemTicks ?? firstItemTicks;
             // Math.Max keeps the forward cursor from moving backwards. Without it, an older page
             // fetched by "Show older comments" could rewind the cursor, and the next fetch after
             // sending would bring back comments already shown.

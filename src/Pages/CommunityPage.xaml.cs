@@ -171,7 +171,7 @@ namespace OrbiterApp.Pages
                 OnPropertyChanged(nameof(CommunityInfo));
 
             }
-            catch(Exception e) { }
+            catch(Exception e) { await DisplayAlert("Oops...", e.Message, "Dismiss"); }
         }
 
 

@@ -176,6 +176,10 @@ namespace OrbiterApp.Pages
                 foreach (var photo in Member.PrivatePhotos)
                     PrivatePhotos.Add(new PhotoImageView(photo, PhotoSize.Icon60));
             }
+            catch (OperationCanceledException)
+            {
+                // Cancelled on purpose, by a newer load or by opening the editor.
+            }
             catch (Exception ex)
             {
                 await DisplayAlert("Oops...", ex.Message, "Dismiss");

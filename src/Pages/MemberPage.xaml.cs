@@ -157,7 +157,7 @@ namespace OrbiterApp.Pages
                         Items.AddRange(photos);
                     }
                 }
-                else
+                else if (photos != null)
                 {
                     ItemsQueued.AddRange(photos);
                 }
@@ -249,6 +249,9 @@ namespace OrbiterApp.Pages
                 cfg.Add("Revoke Private Photos Access", async () =>
                     {
                         await Member.UIUnlockRevokeCommitAsync(this);
+                        // A cancelled or failed revoke leaves the member as it was.
+                        if (!Member.IsUnlockRevoked)
+                            return;
                         // The local flag is updated after the server call succeeds, so the menu
                         // drops the revoke option the next time it opens.
                         Member.IsAuthorizedViewer = false;

@@ -262,8 +262,8 @@ namespace OrbiterApp.Pages
             if (repopulate)
             {
                 var newItems = await FetchFlowListItems(pageSize);
-                // if newly loaded items exist, add them to the current collection
-                if (newItems != null && newItems.Any())
+                // the loaded items replace the current collection, even when there are none
+                if (newItems != null)
                 {
                     Items.Repopulate(newItems);
                 }
@@ -282,9 +282,9 @@ namespace OrbiterApp.Pages
             pendingUpdates = false;
 
             // Reloads as many rows as are shown so a refresh keeps the scroll depth, e.g. 40
-            // loaded means 40 fetched. From 200 rows upward only the first PAGE_SIZE are fetched.
-            // With nothing loaded the size passed is 0.
-            var pageSizeLimit = Items.Count < 200 ? Items.Count : PAGE_SIZE;
+            // loaded means 40 fetched. With nothing loaded, or from 200 rows upward, the first
+            // PAGE_SIZE are fetched.
+            var pageSizeLimit = Items.Count > 0 && Items.Count < 200 ? Items.Count : PAGE_SIZE;
 
             await FetchNewMessages(pageSizeLimit, repopulate: true);
         }

@@ -80,9 +80,9 @@ namespace OrbiterApp.Pages
 
             MessagingCenter.Subscribe<Member>(this, "MemberFollowUnfollow", member => {
                 // Only the first matching row is updated, even when several rows refer to this
-                // member.
+                // member; the row's member or target member that matched is toggled.
                 var post = Items.FirstOrDefault(p => p.Member?.Id == member.Id || p.TargetMember?.Id == member.Id);
-                post?.Member.FollowingToggle(member.IsFollowing);
+                (post?.Member?.Id == member.Id ? post.Member : post?.TargetMember)?.FollowingToggle(member.IsFollowing);
             });
         }
 
@@ -136,10 +136,10 @@ namespace OrbiterApp.Pages
             {
                 await post.UINavigateToCommentsAsync(this, false);
             }
-            else
+            else if (post.Member != null)
             {
                 // tap on member profile
-                await post.Member?.UINavigateToProfileAsync(this);
+                await post.Member.UINavigateToProfileAsync(this);
             }
         }
 
@@ -218,7 +218,9 @@ namespace OrbiterApp.Pages
             cts?.Cancel();
             lastItemTicks = 0;
             var result = await FetchFlowListItems(PAGE_SIZE);
-            Items.Repopulate(result);
+            // A failed reload leaves the list as it is.
+            if (result != null)
+                Items.Repopulate(result);
         }
 
         const int PAGE_SIZE = 20;

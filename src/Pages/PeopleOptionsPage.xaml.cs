@@ -181,11 +181,13 @@ namespace OrbiterApp.Pages
 							searchProfile.MaxHeight = (int)searchCard.height[1];
 					}
 
+					// The card holds weights in pounds; the profile holds them in the member's unit.
 					if (searchCard.weight?.Count() == 2) {
+						var perPound = searchProfile.WeightUnit == "lb" ? 1 : 0.45359237;
 						if ((int)searchCard.weight[0] > (int)df.weight[0])
-							searchProfile.WeightMin = (int)searchCard.weight[0];
+							searchProfile.WeightMin = (int)Math.Round(searchCard.weight[0] * perPound);
 						if ((int)searchCard.weight[1] < (int)df.weight[1])
-							searchProfile.WeightMax = (int)searchCard.weight[1];
+							searchProfile.WeightMax = (int)Math.Round(searchCard.weight[1] * perPound);
 					}
 
 					if (searchCard.bmi?.Count() == 2) {
@@ -198,6 +200,7 @@ namespace OrbiterApp.Pages
 #endregion
 
 				searchProfile.SocialTags = searchCard.socialTags;
+				searchProfile.WhatImInto = searchCard.kinkTags100;
 				searchProfile.Genders = searchCard.kinkTags10;
 				searchProfile.InterestedIn = searchCard.kinkTags20;
 				searchProfile.Relationships = searchCard.relationships;

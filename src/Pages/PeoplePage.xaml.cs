@@ -56,7 +56,7 @@ namespace OrbiterApp.Pages
                 string.Join(",", new List<string> {
                     "Online", "Nearby", "Following", "Visitors",
                     "Followers", "Birthdays", "New Members", "Search", "Settings"});
-            SectionTabs.NoFocusSections = "Settings"; // Can't focus on Settings
+            SectionTabs.NoFocusSections = "Settings,Visitors"; // Can't focus on Settings or Visitors, which open their own pages
             // Setting ActiveSection here happens before any data is loaded; FlowTotalRecords is 1
             // until the first batch reports the real count.
             SectionTabs.ActiveSection = Helpers.Configuration.PeopleDefaultView;
@@ -152,12 +152,13 @@ namespace OrbiterApp.Pages
         {
             ActiveSectionChangedEventArgs args = e as ActiveSectionChangedEventArgs;
 
+            await UpdateInfoPanel();
+
             // Leaving a no-focus tab (Settings) hands focus back to the previous section. That
-            // change raises this event again, and returning here stops the list from reloading.
+            // change raises this event again, and returning here, once its info panel is back,
+            // stops the list from reloading.
             if (args.PreviousSectionIsNoFocus)
                 return;
-
-            await UpdateInfoPanel();
 
             switch (args.ActiveSection)
             {
@@ -237,10 +238,10 @@ namespace OrbiterApp.Pages
                         SearchProfile = await Data.Retrieve(
                             (api) => api.GetMemberSearchData(cts.Token));
                     }
-                    catch (CacheFallbackException cacheEx)
+                    catch (CacheFallbackException cacheEx) when (cacheEx.CachePayload is MemberProfileSearch)
                     {
-                        // If the cached payload is not a MemberProfileSearch, SearchProfile stays
-                        // null and the next search tries the fetch again.
+                        // A cached payload that is not a MemberProfileSearch is handled as any
+                        // other failure below, and the next search tries the fetch again.
                         SearchProfile = cacheEx.CachePayload as MemberProfileSearch;
                     }
                     catch (Exception ex)
@@ -423,8 +424,10 @@ namespace OrbiterApp.Pages
             catch (Exception ex)
             {
                 // The error panel is shown even when cached data is recovered below, so the user
-                // sees stale results next to the error.
-                await FlowList.ShowErrorPanelAsync(ex, true);
+                // sees stale results next to the error. A request cancelled for a newer one shows
+                // none.
+                if (!(ex is OperationCanceledException))
+                    await FlowList.ShowErrorPanelAsync(ex, true);
                 // Any salvagable cached data regardless of call issues?
                 if (ex is CacheFallbackException cacheEx)
                     response = cacheEx.CachePayload as MembersView;

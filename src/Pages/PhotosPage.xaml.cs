@@ -85,7 +85,7 @@ namespace OrbiterApp.Pages
             // have run before a refresh.
             cts.Cancel();
             var newItems = await FetchFlowListItems();
-            if (newItems?.Count > 0)
+            if (newItems != null)
             {
                 Items.Repopulate(newItems);
             }
@@ -204,9 +204,9 @@ namespace OrbiterApp.Pages
             // The server's LastItemTicks is the paging cursor; without it the cursor advances by
             // the count received, e.g. 0 then 60 then 120 with full batches of 60.
             lastItemTicks = response.LastItemTicks ?? (lastItemTicks + response.Items.Count);
-            // Empty-list hints appear only when the first page came back empty and nothing is
-            // displayed yet.
-            if (response.Items.Count == 0 && lastItemTicks == 0 && Items.Count == 0)
+            // Empty-list hints appear when the first page came back empty; a refresh replaces
+            // whatever is displayed with it.
+            if (response.Items.Count == 0 && lastItemTicks == 0)
             {
                 if (SectionTabs.ActiveSection == "Following")
                 {

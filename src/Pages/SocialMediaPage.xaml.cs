@@ -43,9 +43,9 @@ namespace OrbiterApp.Pages
 
             this.Title = community.Name + " on Social Media";
 
-            // The null-conditional lets a null communityInfo yield an empty page. Only null is
-            // skipped, so an empty string still makes a tile.
-            if (communityInfo?.FacebookUrl != null)
+            // The null-conditional lets a null communityInfo yield an empty page. A missing or
+            // empty link makes no tile.
+            if (!string.IsNullOrEmpty(communityInfo?.FacebookUrl))
                 this.Tiles.Add(new Tile()
                 {
                     Title = "Find us on Facebook",
@@ -54,7 +54,7 @@ namespace OrbiterApp.Pages
                     BackgroundColor = Color.FromHex("1877f2"),
                 });
 
-            if (communityInfo?.InstagramUrl != null)
+            if (!string.IsNullOrEmpty(communityInfo?.InstagramUrl))
                 this.Tiles.Add(new Tile()
                 {
                     Title = "Follow us on Instagram",
@@ -63,7 +63,7 @@ namespace OrbiterApp.Pages
                     BackgroundColor = Color.FromHex("c32aa3"),
                 });
 
-            if (communityInfo?.TwitterUrl != null)
+            if (!string.IsNullOrEmpty(communityInfo?.TwitterUrl))
                 this.Tiles.Add(new Tile()
                 {
                     Title = "Follow us on Twitter",
@@ -73,7 +73,7 @@ namespace OrbiterApp.Pages
                 });
 
             // No BackgroundColor is set here, so this tile's BoxView keeps the property's default.
-            if (communityInfo?.MerchandiseUrl != null)
+            if (!string.IsNullOrEmpty(communityInfo?.MerchandiseUrl))
                 this.Tiles.Add(new Tile()
                 {
                     Title = community.Name + " Merchandise",

@@ -245,9 +245,11 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is CommentsPage { HasShowPrevious: true } page && page.Items.Count == 24, "the newest comments");
 			string[] Texts() => OnMain(() => ((CommentsPage)Shown).Items.Select(c => c.Text).ToArray());
 			Assert.Equal(Enumerable.Range(6, 24).Select(i => $"Comment {i}"), Texts());
+			SendComment("Comment 30");
+			WaitFor(() => ((CommentsPage)Shown).Items.Count == 25, "the comment sent");
 			Click("Show older comments...");
-			WaitFor(() => ((CommentsPage)Shown).Items.Count == 30, "the older comments");
-			Assert.Equal(Enumerable.Range(0, 30).Select(i => $"Comment {i}"), Texts());
+			WaitFor(() => ((CommentsPage)Shown).Items.Count >= 31, "the older comments");
+			Assert.Equal(Enumerable.Range(0, 31).Select(i => $"Comment {i}"), Texts());
 
 			Back();
 			TapInRow(photoPost, "1 comment");
@@ -269,6 +271,15 @@ namespace OrbiterApp.Tests
 			Back();
 			ShowSection("Following");
 			WaitFor(() => Listed(102).CommentsAsHumanized == "3 comments", "the post's count");
+
+			TapInRow(102, "3 comments");
+			WaitFor(() => Comments().Length == 3, "the comments again");
+			lock (Stargazers) Stargazers.Comments.RemoveAll(c => c.PostId == 102);
+			OnMain(() => Find<ListView>().BeginRefresh());
+			WaitFor(() => Comments().Length == 0, "the comments deleted elsewhere gone on refresh");
+			SendComment("Anyone?");
+			WaitFor(() => Comments().Any(), "the new comment");
+			Assert.Equal(new[] { "Anyone?" }, OnMain(() => Comments().Select(c => c.Text).ToArray()));
 		}
 
 		[Fact]

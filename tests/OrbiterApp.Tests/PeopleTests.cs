@@ -375,6 +375,16 @@ namespace OrbiterApp.Tests
 			WaitFor(() => FindAll<CachedImage>(i => (i.BindingContext as Photo)?.Id == 203).Any(), "the private photo");
 
 			BackToPhone(orionsPhone);
+			OpenTab("People");
+			OpenProfile("vega");
+			UserDialogs.Answers.Enqueue("Revoke Private Photos Access");
+			UserDialogs.Answers.Enqueue("Cancel");
+			OnMain(() => Find<Button>(b => b.ImageSource is FileImageSource f && f.File == "IcDotsHorizJet24F").SendClicked());
+			WaitFor(() => UserDialogs.Shown.Any(d => d.StartsWith("Revoke Private Photo Access:")), "the question");
+			System.Threading.Thread.Sleep(500);
+			Assert.DoesNotContain(UserDialogs.Toasts, t => t.Message == "The authorization has been revoked!");
+			Assert.True(OnMain(() => ((MemberPage)Shown).Member.IsAuthorizedViewer));
+			Back();
 			OpenTab("Alerts");
 			WaitFor(() => ShowsButton("Manage"), "the accepted request");
 			Click("Manage");

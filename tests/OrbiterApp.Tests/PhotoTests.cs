@@ -136,6 +136,12 @@ namespace OrbiterApp.Tests
 			Assert.Equal(65, GridIds().Distinct().Count());
 			Section("Private");
 			WaitFor(() => Shows("No private photos available"), "vega's empty private section");
+			var mine = AddPhoto(1, TimeSpan.FromMinutes(1), isPrivate: true);
+			OnMain(() => Find<ListView>().BeginRefresh());
+			WaitFor(() => GridIds().SequenceEqual(new[] { mine.Id }), "vega's private photo on refresh");
+			lock (Stargazers) Stargazers.Photos.Remove(mine);
+			OnMain(() => Find<ListView>().BeginRefresh());
+			WaitFor(() => GridIds().Length == 0 && Shows("No private photos available"), "the private section emptied on refresh");
 		}
 
 		[Fact]

@@ -32,6 +32,7 @@ namespace OrbiterApp.Tests
 		[Fact]
 		public void ACommunityPageShowsItsCountsLinksAndContact()
 		{
+			Stargazers.MerchandiseUrl = "";
 			StartApp();
 			OpenCommunity("Stargazers");
 			WaitFor(() => Shown is CommunityPage page && page.CommunityInfo?.MembersTotal == 5 && page.CommunityInfo.MembersOnline == 2, "the members and online counts");
@@ -141,6 +142,50 @@ namespace OrbiterApp.Tests
 			OnMain(() => favorite.Gestures.InvokeLongPressed(favorite.Icon));
 			WaitFor(() => !FindAll<View>(v => (v.BindingContext as SwitcherPage.CredentialsUI)?.CommunityName == "Stargazers").Any(), "the favorite removed");
 			Assert.Empty(app.AccountService.Favorites);
+		}
+
+		[Fact]
+		public void AnotherMemberSigningInAfterASignOutGetsTheirOwnLiveUpdates()
+		{
+			SendAs("rigel", "Blue#giant", "Message/NewWithMember/2/v2", "Clear skies tonight?");
+			SendAs("cassie", "W-shape#5", "Message/NewWithMember/2/v2", "Meetup at nine");
+			var app = StartApp();
+			SignInAsVega(app);
+			WaitFor(() => ((Pages.TabbedPage)app.MainPage).MessagesBadge == 1, "vega's unread conversations");
+			OnMain(() => app.AccountService.SignOutAsync(true));
+
+			SignIn("Stargazers", "orion", "Belt#3stars");
+			var orionsUnread = Server.CommunityServer.UnreadMessages(Stargazers, Stargazers.Member(2));
+			Assert.True(orionsUnread > 1);
+			WaitFor(() => app.MainPage is Pages.TabbedPage tabs && tabs.MessagesBadge == orionsUnread, "orion's unread conversations from the live connection");
+		}
+
+		[Fact]
+		public void AMessageFromAnotherFavoriteSwitchesToItsCommunityOrSignsOutWhenThatSignInFails()
+		{
+			var trailblazers = Server.CommunityServer.State.Communities["Trailblazers"];
+			var message = new Server.Message { Id = trailblazers.NewId(), Members = new[] { 11, 12 } };
+			message.Items.Add(new Server.MessageItem { Id = trailblazers.NewId(), From = 12, Text = "Trail is open", DateCreated = DateTime.UtcNow });
+			lock (trailblazers) trailblazers.Messages.Add(message);
+			var app = StartApp();
+			SignIn("Trailblazers", "hiker", "Summit#8848");
+			CloseWhatsNew();
+			OnMain(() => app.AccountService.SignOutAsync(false));
+			SignIn("Stargazers", "vega", "Lyra#2026");
+			WaitFor(() => app.MainPage is Pages.TabbedPage, "the tabbed page");
+			var stargazersLive = app.SignalrClient;
+			WaitFor(() => !stargazersLive.IsVisible, "the live connection");
+
+			void Opened(string community, int messageId) => OnMain(() => Plugin.PushNotification.CrossPushNotification.Current.RaiseNotificationOpened(
+				new Dictionary<string, object> { ["messageId"] = messageId.ToString(), ["communityName"] = community }));
+			Opened("Trailblazers", message.Id);
+			WaitFor(() => Shown is ConversationPage page && page.Message.Id == message.Id, "the conversation in Trailblazers");
+			WaitFor(() => stargazersLive.ManagedConnectionState == "Disconnected", "the Stargazers connection closed");
+
+			OnMain(() => Stargazers.Member(1).Password = "changed elsewhere");
+			Opened("Stargazers", 404);
+			WaitFor(() => Shown is SwitcherPage && UserDialogs.Shown.Contains("Oops...: The user name or password is incorrect."), "the community list and why");
+			Assert.False(app.AccountService.IsSignedIn);
 		}
 
 		/// <summary>The web view's browser: posts the form of the page it shows and follows no redirect.</summary>
