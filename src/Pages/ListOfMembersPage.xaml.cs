@@ -10,7 +10,7 @@ using DLToolkit.Forms.Controls;
 using MyToolkit.Command;
 using OrbiterApp.Controls;
 using OrbiterApp.Models;
-using IFA = OrbiterApp.Backend;
+using OrbiterApp.Backend;
 
 namespace OrbiterApp.Pages
 {
@@ -191,42 +191,42 @@ namespace OrbiterApp.Pages
 				switch (Intent)
 				{
 					case ListOfMembersIntents.LikingPost:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMembersWhoLikePost((int)Key, lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.LikingPhoto:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMembersWhoLikePhoto((int)Key, lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.LikingComment:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMembersWhoLikeComment((int)Key, lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.FollowingMember:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMemberFollowings((string)Key, lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.FollowedByMember:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMemberFollowers((string)Key, lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.Visitors:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetVisitors(lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.AuthorizedViewers:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMembersUnlocked(lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
 					case ListOfMembersIntents.BlockedMembers:
-						response = await IFA.Data.Retrieve<MembersView>(
+						response = await Data.Retrieve<MembersView>(
 							api => api.GetMembersBlocked(lastItemTicks, MEMBERS_LOAD, cts.Token)
 						);
 						break;
@@ -239,7 +239,7 @@ namespace OrbiterApp.Pages
 
 				// A cache fallback still shows its payload as results, even though the error panel
 				// has already been shown above.
-				if (ex is IFA.CacheFallbackException cacheFallbackEx)
+				if (ex is CacheFallbackException cacheFallbackEx)
 				{
 					response = cacheFallbackEx.CachePayload as MembersView;
 				}
@@ -267,7 +267,7 @@ namespace OrbiterApp.Pages
 			if ((response.Items.Count == 0) && (lastItemTicks == 0) && (Items.Count == 0))
 			{
 				await FlowList.ShowErrorPanelAsync(
-					new IFA.NoRecordsException("This list is empty", "Looks like there's no one to show in this list", IFA.IconResource.Default),
+					new NoRecordsException("This list is empty", "Looks like there's no one to show in this list", IconResource.Default),
 					true
 				);
 			}
