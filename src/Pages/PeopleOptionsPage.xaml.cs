@@ -168,33 +168,33 @@ namespace OrbiterApp.Pages
 					var df = new SearchCard(true);
 
 					if (searchCard.age?.Count() == 2) {
-						if ((int)searchCard.age[0] > (int)df.age[0])
-							searchProfile.AgeMin = (int)searchCard.age[0];
-						if ((int)searchCard.age[1] < (int)df.age[1])
-							searchProfile.AgeMax = (int)searchCard.age[1];
+						if (searchCard.age[0] > df.age[0])
+							searchProfile.AgeMin = searchCard.age[0];
+						if (searchCard.age[1] < df.age[1])
+							searchProfile.AgeMax = searchCard.age[1];
 					}
 					
 					if (searchCard.height?.Count() == 2) {
-						if ((int)searchCard.height[0] > (int)df.height[0])
-							searchProfile.MinHeight = (int)searchCard.height[0];
-						if ((int)searchCard.height[1] < (int)df.height[1])
-							searchProfile.MaxHeight = (int)searchCard.height[1];
+						if (searchCard.height[0] > df.height[0])
+							searchProfile.MinHeight = searchCard.height[0];
+						if (searchCard.height[1] < df.height[1])
+							searchProfile.MaxHeight = searchCard.height[1];
 					}
 
 					// The card holds weights in pounds; the profile holds them in the member's unit.
 					if (searchCard.weight?.Count() == 2) {
 						var perPound = searchProfile.WeightUnit == "lb" ? 1 : 0.45359237;
-						if ((int)searchCard.weight[0] > (int)df.weight[0])
+						if (searchCard.weight[0] > df.weight[0])
 							searchProfile.WeightMin = (int)Math.Round(searchCard.weight[0] * perPound);
-						if ((int)searchCard.weight[1] < (int)df.weight[1])
+						if (searchCard.weight[1] < df.weight[1])
 							searchProfile.WeightMax = (int)Math.Round(searchCard.weight[1] * perPound);
 					}
 
 					if (searchCard.bmi?.Count() == 2) {
-						if ((int)searchCard.bmi[0] > (int)df.bmi[0])
-							searchProfile.BmiMin = (int)searchCard.bmi[0];
-						if ((int)searchCard.bmi[1] < (int)df.bmi[1])
-							searchProfile.BmiMax = (int)searchCard.bmi[1];
+						if (searchCard.bmi[0] > df.bmi[0])
+							searchProfile.BmiMin = searchCard.bmi[0];
+						if (searchCard.bmi[1] < df.bmi[1])
+							searchProfile.BmiMax = searchCard.bmi[1];
 					}
 				}
 #endregion
