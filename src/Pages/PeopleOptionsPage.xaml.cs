@@ -165,35 +165,35 @@ namespace OrbiterApp.Pages
 					// A range bound is copied into the search profile only when it is narrower
 					// than the default card. Missing or malformed ranges that do not have exactly
 					// two entries leave the profile's own values.
-					var df = new SearchCard(true);
+					var defaults = new SearchCard(true);
 
 					if (searchCard.age?.Count() == 2) {
-						if (searchCard.age[0] > df.age[0])
+						if (searchCard.age[0] > defaults.age[0])
 							searchProfile.AgeMin = searchCard.age[0];
-						if (searchCard.age[1] < df.age[1])
+						if (searchCard.age[1] < defaults.age[1])
 							searchProfile.AgeMax = searchCard.age[1];
 					}
 					
 					if (searchCard.height?.Count() == 2) {
-						if (searchCard.height[0] > df.height[0])
+						if (searchCard.height[0] > defaults.height[0])
 							searchProfile.MinHeight = searchCard.height[0];
-						if (searchCard.height[1] < df.height[1])
+						if (searchCard.height[1] < defaults.height[1])
 							searchProfile.MaxHeight = searchCard.height[1];
 					}
 
 					// The card holds weights in pounds; the profile holds them in the member's unit.
 					if (searchCard.weight?.Count() == 2) {
 						var perPound = searchProfile.WeightUnit == "lb" ? 1 : 0.45359237;
-						if (searchCard.weight[0] > df.weight[0])
+						if (searchCard.weight[0] > defaults.weight[0])
 							searchProfile.WeightMin = (int)Math.Round(searchCard.weight[0] * perPound);
-						if (searchCard.weight[1] < df.weight[1])
+						if (searchCard.weight[1] < defaults.weight[1])
 							searchProfile.WeightMax = (int)Math.Round(searchCard.weight[1] * perPound);
 					}
 
 					if (searchCard.bmi?.Count() == 2) {
-						if (searchCard.bmi[0] > df.bmi[0])
+						if (searchCard.bmi[0] > defaults.bmi[0])
 							searchProfile.BmiMin = searchCard.bmi[0];
-						if (searchCard.bmi[1] < df.bmi[1])
+						if (searchCard.bmi[1] < defaults.bmi[1])
 							searchProfile.BmiMax = searchCard.bmi[1];
 					}
 				}
