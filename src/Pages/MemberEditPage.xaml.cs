@@ -46,7 +46,7 @@ namespace OrbiterApp.Pages
             try
             {
                 await Data.Update<MemberProfileEdit>(api => api.EditMemberProfile(this.Profile));
-                AccountService.ShowToast($"{"Profile changes saved!"}");
+                AccountService.ShowToast("Profile changes saved!");
             }
             catch (Exception exception)
             {
@@ -120,7 +120,7 @@ namespace OrbiterApp.Pages
             {
                 if (ProfileField.GetSelectedKey(cell) != null)
                 {
-                    selectedKeys.Add((int)ProfileField.GetSelectedKey(cell)); ;
+                    selectedKeys.Add((int)ProfileField.GetSelectedKey(cell));
                 }
             }
             else
