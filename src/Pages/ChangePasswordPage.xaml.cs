@@ -39,7 +39,7 @@ namespace OrbiterApp.Pages {
 			try {
 				// Any failed backend call throws here, skipping the alert, local save and
 				// navigation.
-				var alresponse = await Data.Update(api => api.AccountChangePassword(pw));
+				await Data.Update(api => api.AccountChangePassword(pw));
 
 				// Display alert for password change.
 				await DisplayAlert("Password Changed", "Your password has been changed.", "Dismiss");

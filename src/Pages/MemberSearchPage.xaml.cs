@@ -191,7 +191,7 @@ namespace OrbiterApp.Pages
             var defaults = new SearchCard(true);
 
             // Default vals to defaults min or max
-            var searchCard = new SearchCard
+            return new SearchCard
             {
                 username = Profile.UserName,
                 age = new int[2] {
@@ -238,8 +238,6 @@ namespace OrbiterApp.Pages
 
                 location = Profile.Placemark?.LocationLatLng,
             };
-
-            return searchCard;
         }
 
         async Task UpdateCount()

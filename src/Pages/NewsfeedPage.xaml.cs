@@ -237,8 +237,7 @@ namespace OrbiterApp.Pages
                     catch (Exception ex)
                     {
                         // Returning false keeps the editor open so the text is not lost.
-                        var answer = await DisplayAlert("Oops...", ex.Message, "Cancel", "Keep Editing");
-                        return answer;
+                        return await DisplayAlert("Oops...", ex.Message, "Cancel", "Keep Editing");
                     }
                 }
             }), true);

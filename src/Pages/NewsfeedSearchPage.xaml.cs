@@ -97,10 +97,9 @@ namespace OrbiterApp.Pages {
             if (string.IsNullOrEmpty(query)) {
                 // Fetch searched terms
                 try {
-                    Dictionary<string, List<string>> data = null;
                     cts = new CancellationTokenSource();
                     // Each fetch creates a new token source and replaces the previous one.
-                    data = await Data.Retrieve<Dictionary<string, List<string>>>(_ => _.GetSearchedTerms(cts.Token));
+                    var data = await Data.Retrieve<Dictionary<string, List<string>>>(_ => _.GetSearchedTerms(cts.Token));
                     // Items is replaced rather than modified, so the OnPropertyChanged call below
                     // is what makes the list rebind. Both keys must be present in the response, or
                     // the lookup throws and the alert shows instead.
