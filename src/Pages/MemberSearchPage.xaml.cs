@@ -248,7 +248,7 @@ namespace OrbiterApp.Pages
                     var searchCard = GetSearchCard();
                     // Only ItemCount is read from the result, so the list request asks for the
                     // first page with no items.
-                    var membersView = await Data.Retrieve(p => p.GetMembersFromSearch(0, 0, searchCard, cts.Token));
+                    var membersView = await Data.Retrieve(api => api.GetMembersFromSearch(0, 0, searchCard, cts.Token));
                     ResultsCount = membersView.ItemCount.Value;
                 }
                 catch { }

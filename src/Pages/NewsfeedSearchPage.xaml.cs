@@ -99,7 +99,7 @@ namespace OrbiterApp.Pages {
                 try {
                     cts = new CancellationTokenSource();
                     // Each fetch creates a new token source and replaces the previous one.
-                    var data = await Data.Retrieve<Dictionary<string, List<string>>>(_ => _.GetSearchedTerms(cts.Token));
+                    var data = await Data.Retrieve<Dictionary<string, List<string>>>(api => api.GetSearchedTerms(cts.Token));
                     // Items is replaced rather than modified, so the OnPropertyChanged call below
                     // is what makes the list rebind. Both keys must be present in the response, or
                     // the lookup throws and the alert shows instead.
