@@ -203,8 +203,8 @@ namespace OrbiterApp.Pages
             {
                 using (UserDialogs.Instance.Loading())
                 {
-                    var stock = await Data.Retrieve((IOrbiterApi api) => api.GetMemberProfileEdit(cts.Token));
-                    await Navigation.PushAsync(new MemberEditPage(stock));
+                    var profile = await Data.Retrieve((IOrbiterApi api) => api.GetMemberProfileEdit(cts.Token));
+                    await Navigation.PushAsync(new MemberEditPage(profile));
                 }
             }
             catch (Exception ex)
