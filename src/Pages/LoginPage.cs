@@ -51,11 +51,11 @@ namespace OrbiterApp.Pages
 			if (Device.RuntimePlatform == Device.Android) Title = Community.Name;
 			AccountService.UseTheme(Community);
 
-			var c = AccountService.Favorites.FirstOrDefault(f => f.CommunityName == community.Name);
-			if (c != null)
+			var favorite = AccountService.Favorites.FirstOrDefault(f => f.CommunityName == community.Name);
+			if (favorite != null)
 			{
-				Username.Text = c.UserName;
-				Password.Text = c.Password;
+				Username.Text = favorite.UserName;
+				Password.Text = favorite.Password;
 			}
 		}
 
