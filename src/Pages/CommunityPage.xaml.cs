@@ -34,7 +34,7 @@ namespace OrbiterApp.Pages
 			InitializeComponent();
             BindingContext = this;
 
-            if (Device.RuntimePlatform == "Android") { Title = "Gardarex Communities"; }
+            if (Device.RuntimePlatform == Device.Android) { Title = "Gardarex Communities"; }
 
             // Applies the community's theme before the page is shown.
             AccountService.UseTheme(Community);
