@@ -270,7 +270,7 @@ namespace OrbiterApp.Pages
             var conversationItem = (sender as BindableObject).BindingContext as ConversationItem;
             var photos = Items.Where(i => i.IsPhoto == true).ToList();
             var photoBrowserPhotos = new List<Stormlion.PhotoBrowser.Photo>();
-            photoBrowserPhotos.AddRange(photos.Select(s => new global::Stormlion.PhotoBrowser.Photo
+            photoBrowserPhotos.AddRange(photos.Select(s => new Stormlion.PhotoBrowser.Photo
             {
                 URL = s.PhotoFullSizeUrl
             }));

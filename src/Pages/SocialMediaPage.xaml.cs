@@ -12,7 +12,7 @@ namespace OrbiterApp.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SocialMediaPage
     {
-        public partial class Tile
+        public class Tile
         {
             public string Title { get; set; }
             public string Icon { get; set; }
