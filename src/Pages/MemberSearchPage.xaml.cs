@@ -191,7 +191,7 @@ namespace OrbiterApp.Pages
             var defaults = new SearchCard(true);
 
             // Default vals to defaults min or max
-            var searchCard = new SearchCard
+            return new SearchCard
             {
                 username = Profile.UserName,
                 age = new int[2] {
@@ -238,8 +238,6 @@ namespace OrbiterApp.Pages
 
                 location = Profile.Placemark?.LocationLatLng,
             };
-
-            return searchCard;
         }
 
         async Task UpdateCount()
@@ -250,7 +248,7 @@ namespace OrbiterApp.Pages
                     var searchCard = GetSearchCard();
                     // Only ItemCount is read from the result, so the list request asks for the
                     // first page with no items.
-                    var membersView = await Data.Retrieve(p => p.GetMembersFromSearch(0, 0, searchCard, cts.Token));
+                    var membersView = await Data.Retrieve(api => api.GetMembersFromSearch(0, 0, searchCard, cts.Token));
                     ResultsCount = membersView.ItemCount.Value;
                 }
                 catch { }

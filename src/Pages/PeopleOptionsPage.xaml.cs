@@ -165,36 +165,36 @@ namespace OrbiterApp.Pages
 					// A range bound is copied into the search profile only when it is narrower
 					// than the default card. Missing or malformed ranges that do not have exactly
 					// two entries leave the profile's own values.
-					var df = new SearchCard(true);
+					var defaults = new SearchCard(true);
 
 					if (searchCard.age?.Count() == 2) {
-						if ((int)searchCard.age[0] > (int)df.age[0])
-							searchProfile.AgeMin = (int)searchCard.age[0];
-						if ((int)searchCard.age[1] < (int)df.age[1])
-							searchProfile.AgeMax = (int)searchCard.age[1];
+						if (searchCard.age[0] > defaults.age[0])
+							searchProfile.AgeMin = searchCard.age[0];
+						if (searchCard.age[1] < defaults.age[1])
+							searchProfile.AgeMax = searchCard.age[1];
 					}
 					
 					if (searchCard.height?.Count() == 2) {
-						if ((int)searchCard.height[0] > (int)df.height[0])
-							searchProfile.MinHeight = (int)searchCard.height[0];
-						if ((int)searchCard.height[1] < (int)df.height[1])
-							searchProfile.MaxHeight = (int)searchCard.height[1];
+						if (searchCard.height[0] > defaults.height[0])
+							searchProfile.MinHeight = searchCard.height[0];
+						if (searchCard.height[1] < defaults.height[1])
+							searchProfile.MaxHeight = searchCard.height[1];
 					}
 
 					// The card holds weights in pounds; the profile holds them in the member's unit.
 					if (searchCard.weight?.Count() == 2) {
 						var perPound = searchProfile.WeightUnit == "lb" ? 1 : 0.45359237;
-						if ((int)searchCard.weight[0] > (int)df.weight[0])
+						if (searchCard.weight[0] > defaults.weight[0])
 							searchProfile.WeightMin = (int)Math.Round(searchCard.weight[0] * perPound);
-						if ((int)searchCard.weight[1] < (int)df.weight[1])
+						if (searchCard.weight[1] < defaults.weight[1])
 							searchProfile.WeightMax = (int)Math.Round(searchCard.weight[1] * perPound);
 					}
 
 					if (searchCard.bmi?.Count() == 2) {
-						if ((int)searchCard.bmi[0] > (int)df.bmi[0])
-							searchProfile.BmiMin = (int)searchCard.bmi[0];
-						if ((int)searchCard.bmi[1] < (int)df.bmi[1])
-							searchProfile.BmiMax = (int)searchCard.bmi[1];
+						if (searchCard.bmi[0] > defaults.bmi[0])
+							searchProfile.BmiMin = searchCard.bmi[0];
+						if (searchCard.bmi[1] < defaults.bmi[1])
+							searchProfile.BmiMax = searchCard.bmi[1];
 					}
 				}
 #endregion
