@@ -118,7 +118,7 @@ namespace OrbiterApp.Controls
                 span.GestureRecognizers.Add(new TapGestureRecognizer
                 {
                     Command = _navigationCommand,
-                    CommandParameter = Tuple.Create(this, (string)section.Link),
+                    CommandParameter = Tuple.Create(this, section.Link),
                 });
 
                 // A binding rather than a copied value lets later LinkColor changes recolor
