@@ -166,23 +166,23 @@ namespace OrbiterApp.Controls
 
             if (NumbersOnly)
             {
-                this.Editor1.Keyboard = Keyboard.Numeric;
+                this.TextEditor.Keyboard = Keyboard.Numeric;
             }
 
             // Email type is applied after NumbersOnly, so an email editor always gets the email
             // keyboard.
             if (this.EditorType == EditorType.EmailEditor)
             {
-                this.Editor1.Keyboard = Keyboard.Email;
+                this.TextEditor.Keyboard = Keyboard.Email;
             }
 
             if (this.EditorType == EditorType.DatePicker)
             {
-                this.DatePicker1.Focus();
+                this.DateEditor.Focus();
             }
             else
             {
-                this.Editor1.Focus();
+                this.TextEditor.Focus();
             }
 
             // After this point, Text changes no longer set InitialText.

@@ -42,14 +42,14 @@ namespace OrbiterApp.Tests
 			WaitFor(() => Shown is Controls.EditorPage, "the editor");
 			System.Threading.Thread.Sleep(500); // the editor takes the keyboard's focus after 300 ms on Android
 
-			Type("Editor1", "orion");
+			Type("TextEditor", "orion");
 			Done();
 			WaitFor(() => UserDialogs.Shown.Contains("Oops...: The user name orion is taken."), "the taken name refused");
-			Type("Editor1", "vera lyra");
+			Type("TextEditor", "vera lyra");
 			Done();
 			WaitFor(() => UserDialogs.Shown.Any(d => d.StartsWith("Oops...: A user name starts with a letter")), "the space refused");
 
-			Type("Editor1", "veralyra");
+			Type("TextEditor", "veralyra");
 			Done();
 			WaitFor(() => Shown is MePage && Detail("Username") == "veralyra", "the new name on the Me page");
 			Assert.Equal("veralyra", Stargazers.Member(1).UserName);

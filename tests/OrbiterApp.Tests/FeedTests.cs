@@ -105,7 +105,7 @@ namespace OrbiterApp.Tests
 		{
 			WaitFor(() => Shown is EditorPage, "the editor");
 			System.Threading.Thread.Sleep(typingMs);
-			Type("Editor1", text);
+			Type("TextEditor", text);
 			if (button != null)
 				Activate(button);
 		}
@@ -435,7 +435,7 @@ namespace OrbiterApp.Tests
 
 			Tap(Find<StackLayout>(s => s.GestureRecognizers.Any() && s.Children.OfType<Label>().Any(l => l.Text == "What's on your mind?")));
 			Edit("Saturn", null);
-			Type("Editor1", "");
+			Type("TextEditor", "");
 			Activate("Post");
 			WaitFor(() => Shown is NewsfeedPage, "the editor closed");
 

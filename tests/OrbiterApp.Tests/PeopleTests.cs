@@ -85,8 +85,8 @@ namespace OrbiterApp.Tests
 		static void EditField(string detail, string text)
 		{
 			TapRow(c => (c as TextCell)?.Detail == detail);
-			WaitFor(() => Shown is Controls.EditorPage page && page.FindByName<Editor>("Editor1").Keyboard == Keyboard.Numeric, "the editor");
-			Type("Editor1", text);
+			WaitFor(() => Shown is Controls.EditorPage page && page.FindByName<Editor>("TextEditor").Keyboard == Keyboard.Numeric, "the editor");
+			Type("TextEditor", text);
 			Toolbar("Done");
 			WaitFor(() => Shown is MemberSearchPage, "the search parameters");
 		}

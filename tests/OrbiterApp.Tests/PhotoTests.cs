@@ -284,7 +284,7 @@ namespace OrbiterApp.Tests
 
 			PhotoMenu("Edit Caption");
 			WaitFor(() => Shown is EditorPage, "the caption editor");
-			Type("Editor1", "My Dobsonian under the stars");
+			Type("TextEditor", "My Dobsonian under the stars");
 			OnMain(() => ((IMenuItemController)Shown.ToolbarItems[0]).Activate());
 			WaitFor(() => Shown == photoPage && photo.Caption == "My Dobsonian under the stars", "the new caption");
 			Assert.Equal("My Dobsonian under the stars", OnMain(() => ((CommentsPage)photoPage).Post.Text));

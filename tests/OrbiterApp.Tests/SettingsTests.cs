@@ -78,7 +78,7 @@ namespace OrbiterApp.Tests
 		/// <summary>Types into the editor as a keyboard does: no further than its MaxLength.</summary>
 		static void Key(string text) => OnMain(() =>
 		{
-			var editor = Shown.FindByName<Editor>("Editor1");
+			var editor = Shown.FindByName<Editor>("TextEditor");
 			editor.Text = text.Substring(0, Math.Min(text.Length, editor.MaxLength));
 		});
 
@@ -115,10 +115,10 @@ namespace OrbiterApp.Tests
 
 			Edit("First Name", () =>
 			{
-				Assert.Equal(30, Shown.FindByName<Editor>("Editor1").MaxLength);
+				Assert.Equal(30, Shown.FindByName<Editor>("TextEditor").MaxLength);
 				Key("Vera Lynn");
 			});
-			Edit("Birthdate", () => OnMain(() => Shown.FindByName<DatePicker>("DatePicker1").Date = DateTime.Today.AddYears(-10)));
+			Edit("Birthdate", () => OnMain(() => Shown.FindByName<DatePicker>("DateEditor").Date = DateTime.Today.AddYears(-10)));
 			Pick("Height", "170 cm");
 			Toolbar("Save");
 			WaitFor(() => UserDialogs.Toasts.Any(t => t.Message == "Profile changes saved!"), "the saved toast");
