@@ -205,40 +205,40 @@ namespace OrbiterApp.Controls
                 // and the cast throws.
                 foreach (var section in ((StackLayout)((ScrollView)Content).Content).Children)
                 {
-                    foreach (var label in ((StackLayout)section).Children)
+                    foreach (var child in ((StackLayout)section).Children)
                     {
-                        if (label is Label obj)
+                        if (child is Label label)
                         {
-                            if (obj.StyleId == ActiveSection)
+                            if (label.StyleId == ActiveSection)
                             {
-                                obj.TextColor = ActiveTextColor;
+                                label.TextColor = ActiveTextColor;
 
                                 // Weight is touched only when IsActiveTextBold is set, so
                                 // otherwise any font weight given elsewhere stays.
                                 if (IsActiveTextBold)
                                 {
-                                    obj.FontAttributes = FontAttributes.Bold;
+                                    label.FontAttributes = FontAttributes.Bold;
                                 }
                             }
                             else
                             {
-                                obj.TextColor = TextColor;
+                                label.TextColor = TextColor;
 
                                 if (IsActiveTextBold)
                                 {
-                                    obj.FontAttributes = FontAttributes.None;
+                                    label.FontAttributes = FontAttributes.None;
                                 }
                             }
                         } 
-                        else if (label is BoxView view)
+                        else if (child is BoxView underline)
                         {
-                            if (view.StyleId == ActiveSection)
+                            if (underline.StyleId == ActiveSection)
                             {
-                                view.IsVisible = true;
+                                underline.IsVisible = true;
                             }
                             else
                             {
-                                view.IsVisible = false;
+                                underline.IsVisible = false;
                             }
                         }
                     }
@@ -259,9 +259,9 @@ namespace OrbiterApp.Controls
 
                 foreach (var section in sections.Children)
                 {
-                    foreach (var label in ((StackLayout)section).Children)
+                    foreach (var child in ((StackLayout)section).Children)
                     {
-                        if (label is Label obj)
+                        if (child is Label label)
                         {
                             // Badges match tabs by position; a missing, empty or "0" entry shows the
                             // plain section name, e.g. "2,,0" only marks the first tab.
@@ -269,11 +269,11 @@ namespace OrbiterApp.Controls
                             {
                                 // Rebuilt from StyleId each time, so repeated updates never stack
                                 // suffixes.
-                                obj.Text = $"{obj.StyleId} ({badges[index]})";
+                                label.Text = $"{label.StyleId} ({badges[index]})";
                             }
                             else
                             {
-                                obj.Text = obj.StyleId;
+                                label.Text = label.StyleId;
                             }
 
                             index++;
