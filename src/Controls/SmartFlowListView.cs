@@ -203,10 +203,10 @@ namespace OrbiterApp.Controls
             // also avoids division by zero.
             if (Width > 0 && FlowColumnCount > 0)
             {
-                int _screenwidth = Device.RuntimePlatform == Device.iOS ? 20 : 0;
+                int widthInset = Device.RuntimePlatform == Device.iOS ? 20 : 0;
                 // Square cells: a width of 375 on iOS with 3 columns gives (375 - 20) / 3,
                 // truncated to 118.
-                RowHeight = (int)((Width - _screenwidth) / (double)FlowColumnCount);
+                RowHeight = (int)((Width - widthInset) / (double)FlowColumnCount);
                 // reload gallery - this fixes the half image bug on orientation change
                 if (screenOrientationIsChanged && Device.RuntimePlatform == Device.iOS)
                 {
