@@ -32,12 +32,12 @@ namespace OrbiterApp.Controls
             // Writing to Items directly skips per-item notifications; one Add event covering all
             // items at their index is raised afterwards.
             _disableOnCollectionChanged = true; // don't need event change now
-            int _ind = index;
+            int insertIndex = index;
             var inserted = new List<T>(items);
             foreach (var item in inserted)
             {
-                Items.Insert(_ind, item);
-                _ind++;
+                Items.Insert(insertIndex, item);
+                insertIndex++;
             }
             _disableOnCollectionChanged = false;
             // Now fire the event
