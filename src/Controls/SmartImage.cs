@@ -13,11 +13,10 @@ namespace OrbiterApp.Controls
 
             // On Android, hyphens in file image names become underscores before the source is set
             // again.
-            if (propertyName == nameof(Source) && Device.RuntimePlatform == Device.Android && Source is FileImageSource)
+            if (propertyName == nameof(Source) && Device.RuntimePlatform == Device.Android && Source is FileImageSource fileImageSource)
             {              
-                var ImageFileSource = Source as FileImageSource;
-                ImageFileSource.File = ImageFileSource.File.Replace("-", "_");
-                Source = ImageFileSource;
+                fileImageSource.File = fileImageSource.File.Replace("-", "_");
+                Source = fileImageSource;
             }
         }
 
