@@ -16,7 +16,7 @@ namespace OrbiterApp.Controls
         /// TwoWay: the toggle state goes out to the binding and a loaded value shows; OnChanged
         /// fires on every value change, including those set in code.
         /// </summary>
-        public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SmartCell), false, BindingMode.TwoWay, propertyChanged: (obj, oldValue, newValue) => ((SmartCell)obj).OnChanged?.Invoke(obj, new ToggledEventArgs((bool)newValue)));
+        public static readonly BindableProperty OnProperty = BindableProperty.Create(nameof(On), typeof(bool), typeof(SmartCell), false, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) => ((SmartCell)bindable).OnChanged?.Invoke(bindable, new ToggledEventArgs((bool)newValue)));
         public static readonly BindableProperty IosCellStyleProperty = BindableProperty.Create(nameof(IosCellStyle), typeof(IosCellStyle), typeof(SmartCell), IosCellStyle.Value1);
 
         public event System.EventHandler<ToggledEventArgs> OnChanged;
