@@ -194,14 +194,14 @@ namespace OrbiterApp.Controls
             //Avoid updating the DateValue if it didn't change
             if (this.EditorType == EditorType.DatePicker && initialDateValue != this.DateValue)
             {
-                using (var userDialogs = UserDialogs.Instance.Loading(""))
+                using (UserDialogs.Instance.Loading(""))
                 {
                     OnDateValueDone?.Invoke(this.DateValue);
                 }
             }
             else if (InitialText != Text)
             {
-                using (var userDialogs = UserDialogs.Instance.Loading(""))
+                using (UserDialogs.Instance.Loading(""))
                 {
                     // If OnDoneAsync returns false the page stays open, letting the handler reject
                     // the value.
