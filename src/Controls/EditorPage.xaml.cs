@@ -166,23 +166,23 @@ namespace OrbiterApp.Controls
 
             if (NumbersOnly)
             {
-                this.Editor1.Keyboard = Keyboard.Numeric;
+                this.TextEditor.Keyboard = Keyboard.Numeric;
             }
 
             // Email type is applied after NumbersOnly, so an email editor always gets the email
             // keyboard.
             if (this.EditorType == EditorType.EmailEditor)
             {
-                this.Editor1.Keyboard = Keyboard.Email;
+                this.TextEditor.Keyboard = Keyboard.Email;
             }
 
             if (this.EditorType == EditorType.DatePicker)
             {
-                this.DatePicker1.Focus();
+                this.DateEditor.Focus();
             }
             else
             {
-                this.Editor1.Focus();
+                this.TextEditor.Focus();
             }
 
             // After this point, Text changes no longer set InitialText.
@@ -194,14 +194,14 @@ namespace OrbiterApp.Controls
             //Avoid updating the DateValue if it didn't change
             if (this.EditorType == EditorType.DatePicker && initialDateValue != this.DateValue)
             {
-                using (var userDialogs = UserDialogs.Instance.Loading(""))
+                using (UserDialogs.Instance.Loading(""))
                 {
                     OnDateValueDone?.Invoke(this.DateValue);
                 }
             }
             else if (InitialText != Text)
             {
-                using (var userDialogs = UserDialogs.Instance.Loading(""))
+                using (UserDialogs.Instance.Loading(""))
                 {
                     // If OnDoneAsync returns false the page stays open, letting the handler reject
                     // the value.
