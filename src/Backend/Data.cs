@@ -41,9 +41,9 @@ namespace OrbiterApp.Backend
             {
                 Method = targetMethod;
                 Arguments = args;
-                var result = targetMethod.ReturnType.GetGenericArguments().First();
-                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(result)
-                    .Invoke(null, new[] { result.IsValueType ? Activator.CreateInstance(result) : null });
+                var resultType = targetMethod.ReturnType.GetGenericArguments().First();
+                return typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(resultType)
+                    .Invoke(null, new[] { resultType.IsValueType ? Activator.CreateInstance(resultType) : null });
             }
         }
 
@@ -51,7 +51,7 @@ namespace OrbiterApp.Backend
         {
             var recorder = DispatchProxy.Create<IOrbiterApi, CallRecorder>();
             await call(recorder);
-            var rec = (CallRecorder)(object)recorder;
+            var rec = (CallRecorder)recorder;
             var cache = rec.Method.GetCustomAttribute<CacheAttribute>();
 
             if (cache == null)
