@@ -19,7 +19,7 @@ namespace OrbiterApp.Helpers
 
             if (CrossMedia.Current.IsTakePhotoSupported && CrossMedia.Current.IsCameraAvailable)
             {
-                MediaFile file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
+                return await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
                     PhotoSize = PhotoSize.MaxWidthHeight,
                     Name = "photo.jpg",
@@ -28,7 +28,6 @@ namespace OrbiterApp.Helpers
                     RotateImage = true,
                     SaveToAlbum = true,
                 });
-                return file;
             }
 
             throw new Exception("Camera not available or access is not authorized. Please check the app's permissions.");
@@ -43,14 +42,13 @@ namespace OrbiterApp.Helpers
 
             if (CrossMedia.Current.IsPickPhotoSupported)
             {
-                MediaFile file = await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
+                return await CrossMedia.Current.PickPhotoAsync(new PickMediaOptions
                 {
                     PhotoSize = PhotoSize.MaxWidthHeight,
                     CompressionQuality = 90,
                     MaxWidthHeight = 9 * 240, // 2160,
                     RotateImage = true
                 });
-                return file;
             }
 
             throw new Exception("Picking a photo from the library is not authorized. Please check the app's permissions.");
