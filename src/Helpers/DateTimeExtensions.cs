@@ -27,11 +27,11 @@ namespace OrbiterApp.Helpers
             // Humanize output is forced to English so the string replacements below match.
             var culture = new CultureInfo("en-US");
 
-            var key = date.Humanize(culture: culture);
+            var humanized = date.Humanize(culture: culture);
 
             // E.g. "2 hours ago" becomes "2h", "a minute ago" becomes "1m", "yesterday" becomes
             // "1d"; "_s" drops the plural.
-            var result = key.Replace("a ", "1 ").Replace("an ", "1 ").Replace("one ", "1 ")
+            var result = humanized.Replace("a ", "1 ").Replace("an ", "1 ").Replace("one ", "1 ")
                             .Replace(" ago", "")
                             .Replace(" second", "s_")
                             .Replace(" minute", "m_")
