@@ -693,7 +693,7 @@ namespace OrbiterApp.Helpers
 			foreach (var notice in notices.ToList())
 			{
 				// The key combines up to four upper-cased letters of the community code with the
-				// notice id. For example, "gardarex" and id 12 give "ALTA12", so ids from different
+				// notice id. For example, "gardarex" and id 12 give "GARD12", so ids from different
 				// communities do not collide.
 				var viewedKey = $"{communityCode.Substring(0, Math.Min(4, communityCode.Length)).ToUpper()}{notice.Id}";
 
@@ -825,7 +825,7 @@ namespace OrbiterApp.Helpers
 			await SecureStorage.SetAsync("Favorites", JsonConvert.SerializeObject(Favorites));
 		}
 
-		private void ClearSecureStorageAsync()
+		private void ClearSecureStorage()
 		{
 			if (DeviceInfo.DeviceType == DeviceType.Virtual)
 			{
