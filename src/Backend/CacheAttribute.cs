@@ -2,7 +2,7 @@ using System;
 namespace OrbiterApp.Backend
 {
     /// <summary>
-    /// This attribute is meant to be used with methods of <see cref="ICacheService"/> only.
+    /// This attribute is meant to be used with methods of <see cref="IOrbiterApi"/> only.
     /// It controls the caching behaviour of the decorated method.
     /// </summary>
     public class CacheAttribute : System.Attribute
