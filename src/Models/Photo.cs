@@ -262,7 +262,7 @@ namespace OrbiterApp.Models
 					}
 				}
 
-				var photos2 = new List<Stormlion.PhotoBrowser.Photo>
+				var browserPhotos = new List<Stormlion.PhotoBrowser.Photo>
 				{
 					new Stormlion.PhotoBrowser.Photo
 					{
@@ -273,7 +273,7 @@ namespace OrbiterApp.Models
 
 				if (multi)
 				{
-					photos2 = photos.Select(p => new Stormlion.PhotoBrowser.Photo
+					browserPhotos = photos.Select(p => new Stormlion.PhotoBrowser.Photo
 					{
 						URL = p.Id != Id ? p.FullSizeUrl ?? p.IconUrl : FullSizeUrl,
 						Title = p.Caption.Truncate(250)
@@ -282,7 +282,7 @@ namespace OrbiterApp.Models
 
 				new PhotoBrowser
 				{
-					Photos = photos2,
+					Photos = browserPhotos,
 					StartIndex = multi ? photos.IndexOf(photos.FirstOrDefault(p => p.Id == Id)) : 0,
 					EnableGrid = multi,
 					ActionButtonPressed = index =>
