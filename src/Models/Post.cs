@@ -118,8 +118,7 @@ namespace OrbiterApp.Models {
 				var and = IsLiked && !one ? " and " : "";
 				var people = one ? "" : "people".ToQuantity(IsLiked ? (LikesCount - 1) : LikesCount, ShowQuantityAs.Numeric);
 				var like = !IsLiked && LikesCount == 1 ? "likes" : "like";
-				var thisLabel = $"{you}{and}{people} {like} this";
-				return thisLabel;
+				return $"{you}{and}{people} {like} this";
 			}
 		}
 		[JsonIgnore] public string CommentsAsHumanized { get { return "comments".ToQuantity(CommentsCount, ShowQuantityAs.Numeric); } }
@@ -182,8 +181,7 @@ namespace OrbiterApp.Models {
 					} catch (Exception ex) {
 						// The "Cancel" button returns true and closes the editor; "Keep Editing"
 						// returns false and leaves it open with the text intact.
-						var cancel = await page.DisplayAlert("Oops...", ex.Message, "Cancel", "Keep Editing");
-						return cancel;
+						return await page.DisplayAlert("Oops...", ex.Message, "Cancel", "Keep Editing");
 					}
 				}
 			}), true);
