@@ -77,7 +77,7 @@ namespace OrbiterApp.Models {
 		[JsonIgnore] public double PhotoScale { get { return OverQuota != QuotaTypes.None ? 0.40 : 1; } }
 		[JsonIgnore] public bool IsPhoto { get { return PhotoId.HasValue; } }
 		[JsonIgnore] public string Heading {
-			get { return IsPhoto ? (IsAuthor ? "Your Photo" : $"Photo from " + Member.UserName) : IsAuthor ? "Your Post" : $"Post from " + Member.UserName; }
+			get { return IsPhoto ? (IsAuthor ? "Your Photo" : "Photo from " + Member.UserName) : IsAuthor ? "Your Post" : "Post from " + Member.UserName; }
 		}
 		[JsonIgnore] public bool HasPhoto { get { return PhotoUrl != null; } }
 		[JsonIgnore] public bool HasNoPhoto { get { return !HasPhoto; } }
