@@ -487,8 +487,7 @@ namespace OrbiterApp.Models
                 var sb = new StringBuilder();
                 // The null-conditional makes sentences null for a null Description, which the
                 // check below turns into an empty result.
-                var sentences = Description?.TrimStart
-                    ().Split(new []
+                var sentences = Description?.TrimStart().Split(new []
                     { 
                         "\n",
                         ". " 
