@@ -82,7 +82,7 @@ namespace OrbiterApp.Controls
                 }
                 else if (url.StartsWith("maps://"))
                 {
-                    if (Device.RuntimePlatform == "Android")
+                    if (Device.RuntimePlatform == Device.Android)
                     {
                         url = url.Replace("maps://", "geo:");
                     }
