@@ -64,7 +64,7 @@ namespace OrbiterApp.Helpers
             set { SetLocalSetting(value); }
         }
 
-        public static string AppId => Device.RuntimePlatform == "iOS" ? GetResource("AppId_iOS", string.Empty) : GetResource("AppId_Android", string.Empty);
+        public static string AppId => Device.RuntimePlatform == Device.iOS ? GetResource("AppId_iOS", string.Empty) : GetResource("AppId_Android", string.Empty);
 
         public static int AppReviewStartupCount
         {

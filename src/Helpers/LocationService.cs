@@ -105,7 +105,7 @@ namespace OrbiterApp.Helpers
         {
             Location location = null;
 
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 // On iOS a denied permission returns null without prompting or alerting.
                 if (await Xamarin.Essentials.Permissions.CheckStatusAsync<Xamarin.Essentials.Permissions.LocationWhenInUse>() == PermissionStatus.Denied)
