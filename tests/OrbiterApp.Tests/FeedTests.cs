@@ -215,7 +215,8 @@ namespace OrbiterApp.Tests
 
 			TapInRow(102, "Like");
 			TapInRow(photoPost, "Like");
-			WaitFor(() => Listed(102).LikesAsHumanized == "You like this" && Listed(photoPost).LikesAsHumanized == "You and 1 person like this", "the likes");
+			WaitFor(() => Listed(102).LikesAsHumanized == "You like this" && Listed(photoPost).LikesAsHumanized == "You and 1 person like this"
+				&& Stargazers.Posts.Single(p => p.Id == 102).Likes.Contains(1) && Stargazers.Photos.Single(p => p.Id == 202).Likes.Contains(1), "the likes");
 			ShowSection("Following");
 			WaitForPosts("the reloaded posts of orion and cassie", 102, photoPost, 103, 106);
 			Assert.Equal(("Liked", 1, "Liked", 2), OnMain(() => (Listed(102).FeedLikeText, Listed(102).LikesCount, Listed(photoPost).FeedLikeText, Listed(photoPost).LikesCount)));
